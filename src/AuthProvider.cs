@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum AuthProvider
+{
+	Google = 1, Apple
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// AI tuning values. SetInfo replaces all of them.
+/// </summary>
+public static class FirstIq {
+
+	public static float WorstAngryPriority = 1f;//愤怒值的权值	
+	public static float ShootPriority = 25f;//射箭的权值
+	public static float LimitBossBloodPercent = 0.3f;//boss出的钻石不能破坏的百分比0.3
+	public static List<List<float>> DiamondPriorityList = new List<List<float>>();
+	/// <summary>
+	/// Format "angry;shoot;bossPercent;a#b,c#d": three floats, then comma-separated groups of
+	/// '#'-separated floats. For example, "1;25;0.3;1#2,3" gives [[1,2],[3]].
+	/// </summary>
+	public static void SetInfo(string info){
+		// Cleared first so repeated calls replace the groups instead of appending to them.
+		DiamondPriorityList.Clear();
+		string[] array = info.Split(';');
+		WorstAngryPriority = float.Parse(array[0]);
+		ShootPriority = float.Parse(array[1]);
+		LimitBossBloodPercent = float.Parse(array[2]);
+		string[] list = array[3].Split(',') ;
+		foreach (string item in list)
+		{
+			string[] subList = item.Split('#');
+			List<float> temp = new List<float>();
+			foreach(string el in subList){
+				temp.Add(float.Parse(el));
+			}
+			DiamondPriorityList.Add(temp);
+		}
+	}
+}
