@@ -27,6 +27,11 @@ public class AssetsHelper : MonoBehaviour
 	private bool isDemo = true;
 	public GameObject Container;
 
+	void Start()
+	{
+		StartAssetChecking(isDemo);
+	}
+
 	public void StartAssetChecking(bool isDemo)
 	{
 		this.isDemo = isDemo;

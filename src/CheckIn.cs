@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Queues;
 using System;
 
 /// <summary>
@@ -103,7 +102,8 @@ public class CheckIn:MonoBehaviour {
 					
 					int type = Convert.ToInt32(giftItem["gt"]);
 					string giftType = giftItem.Contains("gi")?giftItem["gi"].ToString():string.Empty;
-					uint qty = giftItem.Contains("q")?Convert.ToUInt32(giftItem["q"]):0;
+					int qty = giftItem.Contains("cq")?Convert.ToInt32(giftItem["cq"]):0;
+					receiveItems[i].Setdata(type, qty);
 				}
 			}
 		}		

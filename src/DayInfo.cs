@@ -1,5 +1,4 @@
 using UnityEngine;
-using Queues;
 
 /// <summary>
 /// One calendar cell. Clicking any cell sends the check-in request through its owning panel.

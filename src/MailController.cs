@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Queues;
 using System;
 
 /// <summary>
@@ -37,6 +36,7 @@ public class MailController : MonoBehaviour
 		public void GetInbox ()
 		{
 				System.Collections.Generic.Dictionary<string, object> data = new System.Collections.Generic.Dictionary<string, object> ();
+				GameService.api.SendRequest (ServiceNameMapper.Inbox, data);
 		}
 
 

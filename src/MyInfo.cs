@@ -223,7 +223,17 @@ public class MyInfo
 	
 		public static void UpdateReceive (int giftType, string giftItem, int qty)
 		{
-
+				switch (giftType) {
+				case 1:
+						ReceiveGold (qty);
+						break;
+				case 2:
+						ReceiveStone (qty);
+						break;
+				case 3:
+						ReceiveExp (qty);
+						break;
+				}
 		}
 
 		public static void UpdateReceive (IList gifts)

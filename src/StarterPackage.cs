@@ -155,9 +155,7 @@ public class StarterPackage : MonoBehaviour {
 			{"serial", serial.value},
 			{"gender", gender}
 		};
-		// This method name differs from the "payment/cardstartercharging" handled above, so its
-		// reply is not processed here.
-		GameService.api.SendRequest("payment/cardcharging", data );
+		GameService.api.SendRequest("payment/cardstartercharging", data );
 	}
 
 	public void BuyCard(){
