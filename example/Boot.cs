@@ -15,10 +15,11 @@ namespace Example
     {
         public static StandInServer Server;
 
-        static readonly Type[] MadeByTheGame =
+        /// <summary>The game's own scripts that stand as parts of a screen; references to the others are the game's to set.</summary>
+        static readonly Type[] Parts =
         {
-            typeof(GameController), typeof(HomeMapController), typeof(WaitingGame), typeof(WorldmapController),
-            typeof(MapController), typeof(Controller), typeof(ArenaPlayController), typeof(BaseDiamondController)
+            typeof(DownloadTexture), typeof(LoadGafFromBundle), typeof(UserDetail), typeof(HeroController), typeof(ResultController),
+            typeof(WinPocoEffect), typeof(DiamondController), typeof(ArenaDiamondController), typeof(PlayerInfoController), typeof(MonsterInfo)
         };
 
         /// <summary>A fresh boot: a clean engine, the asset table, and scene 0 stood up.</summary>
@@ -57,6 +58,12 @@ namespace Example
             gc.notice = Placeholder<Notice>(root, "notice");
             gc.notice.gameObject.SetActive(false);
             gc.login.inputUserName.SetActive(false);
+            UserDetail detail = gc.user.userDetail;
+            detail.gameObject.SetActive(false);
+            detail.avatars.SetActive(false);
+            AvatarOption avatars = detail.avatars.AddComponent<AvatarOption>();
+            Fill(avatars, 0);
+            avatars.slots = List<AvatarSlot>(detail.avatars, "slot", 6);
 
             GameObject banner = new GameObject("Broadcast");
             banner.SetActive(false);
@@ -93,16 +100,34 @@ namespace Example
             Prefab<HomeMapController>("Prefabs/Home/HomeMap");
             Prefab<HomeMapController>("Prefabs/Home/HomeMapVn");
             Prefab<HelpController>("Prefabs/Home/Help");
-            Prefab<ShopAvatar>("Prefabs/ShopAvatar/ShopAvatar");
+            ShopAvatar shopAvatar = Prefab<ShopAvatar>("Prefabs/ShopAvatar/ShopAvatar");
+            shopAvatar.slots = List<AvatarSlot>(shopAvatar.gameObject, "slot", 6);
             Prefab<LuckySpinController>("Prefabs/Lucky/Lucky").itemAngles = new float[] { 0, 45, 90, 135, 180, 225, 270, 315 };
             Prefab<UpgradeController>("Prefabs/Upgrade/Upgrade").monsterPrefab = Monsters();
-            Prefab<TopController>("Prefabs/Top/Top");
-            Prefab<StarterPackage>("Prefabs/Starter/StarterPackage");
+            TopController top = Prefab<TopController>("Prefabs/Top/Top");
+            for (int i = 1; i <= 5; i++)
+            {
+                GameObject row = Child(top.gameObject, "PlayerTopInfo" + i);
+                Placeholder<UILabel>(row, "Username");
+                Placeholder<UILabel>(row, "Power");
+                Placeholder<DownloadTexture>(Child(row, "Monster"), "Texture");
+            }
+            StarterPackage starter = Prefab<StarterPackage>("Prefabs/Starter/StarterPackage");
+            starter.poco.url = "http://bundles.example:8081/assetbundle/pet11.android";
+            starter.poco.assetName = "11";
             Prefab<FreeGoldController>("Prefabs/FreeGold/FreeGold");
             Prefab<ArenaController>("Prefabs/Arena/Arena").monstersPrefab = Monsters();
             Prefab<WaitingGame>("Prefabs/Waiting/WaitingGame").monstersPrefab = Monsters();
             Prefab<MailController>("Prefabs/Mail/Mail").rowPrefab = ItemPrefab<InboxDetailRow>("MailRow");
-            Prefab<Shop>("Prefabs/Payment/Payment").goldItemPrefab = ItemPrefab<GooglePlayItem>("GoldItem");
+            Shop shop = Prefab<Shop>("Prefabs/Payment/Payment");
+            shop.goldItemPrefab = ItemPrefab<GooglePlayItem>("GoldItem");
+            Placeholder<UISprite>(shop.inappBtn.gameObject, "background");
+            for (int i = 1; i <= 4; i++)
+            {
+                GameObject row = Child(shop.cardGrid, "CardRatioRow" + i);
+                Placeholder<UILabel>(row, "Price");
+                Placeholder<UILabel>(row, "Chip");
+            }
 
             CheckIn checkIn = Prefab<CheckIn>("Prefabs/Checkin/Checkin");
             checkIn.DayPrefab = ItemPrefab<DayInfo>("Day");
@@ -117,6 +142,10 @@ namespace Example
 
             Controller hunt = Prefab<Controller>("Prefabs/HuntBoss");
             hunt.piecePrefab = ItemPrefab<PieceController>("Piece");
+            hunt.diamondController.gameControler = hunt;
+            hunt.diamondController.flyPiecePrefab = ItemPrefab<FlyPieceIcon>("FlyPiece");
+            hunt.resultPanel.gameObject.SetActive(false);
+            hunt.winPocoEffect.gameObject.SetActive(false);
 
             ArenaPlayController arena = Prefab<ArenaPlayController>("Prefabs/Arena/ArenaPlay");
             arena.piecePrefab = ItemPrefab<PieceController>("Piece");
@@ -225,7 +254,7 @@ namespace Example
                     f.SetValue(c, Child(c.gameObject, f.Name));
                 }
                 else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-                    && Array.Find(MadeByTheGame, t => t.IsAssignableFrom(f.FieldType)) == null || f.FieldType == typeof(ArenaDiamondController) || f.FieldType == typeof(DiamondController))
+                    && (!f.FieldType.Assembly.Equals(typeof(GameController).Assembly) || Array.IndexOf(Parts, f.FieldType) >= 0))
                 {
                     GameObject obj = Child(c.gameObject, f.Name);
                     Component placeholder = AddPlaceholder(obj, f.FieldType);

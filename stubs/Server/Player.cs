@@ -1,5 +1,6 @@
-// Plain stand-in for the game's servers: a player as the stand-in server keeps it in memory, and
-// the few tables of the game config (data/config.json) that the server itself needs.
+// Plain stand-in for the game's servers (which can't be had), loopback only: a player as the
+// stand-in server keeps it in memory, and the few tables of the game config (data/config.json)
+// that the server itself needs.
 using System;
 using System.Collections.Generic;
 using System.IO;

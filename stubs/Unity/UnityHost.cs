@@ -75,13 +75,11 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> SceneObjects() { return objects.Where(go => !go.destroyed && !go.IsAsset).ToList(); }
 
+        // Tears every scene object down as the engine does on quit (OnDisable, OnDestroy), then clears the state.
         public static void Reset()
         {
-            foreach (GameObject go in objects)
-            {
-                go.destroyed = true;
-                foreach (Component c in go.components) c.destroyed = true;
-            }
+            foreach (GameObject go in SceneObjects().ToArray())
+                if ((object)go.transform.parent == null) DestroyNow(go);
             objects.Clear();
             pendingStart.Clear();
             started.Clear();
