@@ -1,8 +1,7 @@
 // Plain stand-in for the game's two servers (its web service and its SmartFox game server), which
 // can't be had; loopback only, players in memory; the example and the tests start it in-process.
-// The web side is a tiny HTTP/1.1 server on a TcpListener bound to 127.0.0.1 (HttpListener refuses
-// requests whose Host header names another host, and the client keeps the game's host names);
-// the SmartFox side speaks the Sfs2X replacement's JSON lines on 127.0.0.1:9933.
+// The web side is a tiny HTTP/1.1 server on a TcpListener bound to 127.0.0.1; the SmartFox side
+// speaks the Sfs2X replacement's JSON lines on 127.0.0.1:9933.
 using System;
 using System.Collections.Generic;
 using System.IO;
