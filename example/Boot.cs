@@ -116,7 +116,9 @@ namespace Example
             starter.poco.url = "http://bundles.example:8081/assetbundle/pet11.android";
             starter.poco.assetName = "11";
             Prefab<FreeGoldController>("Prefabs/FreeGold/FreeGold");
-            Prefab<ArenaController>("Prefabs/Arena/Arena").monstersPrefab = Monsters();
+            ArenaController arenaList = Prefab<ArenaController>("Prefabs/Arena/Arena");
+            arenaList.monstersPrefab = Monsters();
+            arenaList.competitorElo.transform.parent = Child(arenaList.gameObject, "competitor").transform;
             Prefab<WaitingGame>("Prefabs/Waiting/WaitingGame").monstersPrefab = Monsters();
             Prefab<MailController>("Prefabs/Mail/Mail").rowPrefab = ItemPrefab<InboxDetailRow>("MailRow");
             Shop shop = Prefab<Shop>("Prefabs/Payment/Payment");
@@ -153,6 +155,7 @@ namespace Example
             arena.piecePrefab = ItemPrefab<PieceController>("Piece");
             arena.diamondController.gameControler = arena;
             arena.diamondController.flyPiecePrefab = ItemPrefab<FlyPieceIcon>("FlyPiece");
+            arena.resultPanel.gameObject.SetActive(false);
         }
 
         /// <summary>Map N: nodes Node1..NodeN (as many as the config's map has), each with a Monster child.</summary>
