@@ -1458,9 +1458,7 @@ public class OfflineServer
     }
 
     /// <summary>
-    /// Fills every null cell with a pooled piece of random type 1–5. Range's upper bound is
-    /// exclusive, so type 6 (magic armour) never appears in a refill. Only the reshuffle in
-    /// SetNewTypeForDiamondBoard, whose range is (1, 7), can produce type 6.
+    /// Fills every null cell with a pooled piece of random type 1–6.
     /// </summary>
     private void addNewPieces()
     {
@@ -1474,7 +1472,7 @@ public class OfflineServer
                 {
                     if (gridPiece[row][col] == null)
                     {
-                        int type = UnityEngine.Random.Range(1, 6);
+                        int type = UnityEngine.Random.Range(1, 7);
                         // AddPiece returns null and leaves the cell empty when the pool is
                         // exhausted. Each refill therefore relies on as many pieces having been
                         // returned to poolPiece as cells were removed.
@@ -1496,7 +1494,7 @@ public class OfflineServer
                 {
                     if (gridPiece[row][col] == null)
                     {
-                        int type = UnityEngine.Random.Range(1, 6);
+                        int type = UnityEngine.Random.Range(1, 7);
                         AddPiece(row, col, type);
                     }
                 }
