@@ -81,9 +81,8 @@ namespace Example
         /// <summary>Runs frames until the home screen shows; a new device types the name first.</summary>
         public static bool LogIn(string userName)
         {
-            GameController gc = GameController.api;
             UnityHost.RunUntil(() => GameController.api != null && (GameController.api.homemap != null || GameController.api.login.inputUserName.activeSelf), 600);
-            gc = GameController.api;
+            GameController gc = GameController.api;
             if (gc.homemap == null && gc.login.inputUserName.activeSelf)
             {
                 gc.login.username.value = userName;
@@ -142,7 +141,7 @@ namespace Example
             worldmap.endMapId = 2;
             worldmap.arrow = Children(worldmap.gameObject, "arrow", 2);
             worldmap.locks = Children(worldmap.gameObject, "lock", 2);
-            MapPrefab(1);
+            MapPrefab(1, 3);
 
             Controller hunt = Prefab<Controller>("Prefabs/HuntBoss");
             hunt.piecePrefab = ItemPrefab<PieceController>("Piece");
@@ -158,11 +157,11 @@ namespace Example
             arena.resultPanel.gameObject.SetActive(false);
         }
 
-        /// <summary>Map N: nodes Node1..NodeN (as many as the config's map has), each with a Monster child.</summary>
-        static void MapPrefab(uint mapId)
+        /// <summary>A map with nodes Node1..NodeN (as many as the config's map has), each with a Monster child.</summary>
+        static void MapPrefab(uint mapId, int nodes)
         {
             MapController map = Prefab<MapController>("Prefabs/Map/Map" + mapId);
-            for (int i = 1; i <= 5; i++)
+            for (int i = 1; i <= nodes; i++)
             {
                 GameObject node = Child(map.gameObject, "Node" + i);
                 node.AddComponent<BoxCollider>();
