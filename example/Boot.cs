@@ -122,8 +122,9 @@ namespace Example
             Prefab<MailController>("Prefabs/Mail/Mail").rowPrefab = ItemPrefab<InboxDetailRow>("MailRow");
             Shop shop = Prefab<Shop>("Prefabs/Payment/Payment");
             shop.goldItemPrefab = ItemPrefab<GooglePlayItem>("GoldItem");
-            shop.inappgrid.transform.parent = Child(shop.gameObject, "inappScroll").transform;
-            shop.smsgrid.transform.parent = Child(shop.gameObject, "smsScroll").transform;
+            GameObject lists = Child(shop.gameObject, "scroll"); // one container of both lists, as the shop assumes
+            shop.inappgrid.transform.parent = lists.transform;
+            shop.smsgrid.transform.parent = lists.transform;
             Placeholder<UISprite>(shop.inappBtn.gameObject, "background");
             for (int i = 1; i <= 4; i++)
             {

@@ -34,6 +34,7 @@ using SA.Analytics.Google;
 		void ProcessRefreshData (ServiceUtil service)
 		{
 				MyInfo.Init (service.data as System.Collections.Generic.Dictionary<string,object>);
+				gameController.user.SetData ();
 				starterPackage.SetActive (!MyInfo.isStarter);
 		}
 	

@@ -94,7 +94,7 @@ public class MailController : MonoBehaviour
 						return;
 				}
 
-				int index = 0;
+				int index = -1;
 				for (int i=0; i<_inboxs.Count; i++) {
 
 						InboxDetailRow inbox = _inboxs [i];
@@ -105,7 +105,9 @@ public class MailController : MonoBehaviour
 						}
 				}
 
-				_inboxs.RemoveAt (index);
+				if (index >= 0) {
+						_inboxs.RemoveAt (index);
+				}
 				grid.repositionNow = true;
 		}
 

@@ -212,7 +212,7 @@ public class UpgradeController : MonoBehaviour {
 	}
 
 	public void Close(){
-		MonsterIcon.onClickMonster -= OnClickMonster;
+		MonstersController.chooseMonster -= OnClickMonster;
 		GameController.api.ShowHome ();
 		Destroy (this.gameObject);
 	}

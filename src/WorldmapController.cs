@@ -151,6 +151,7 @@ public class WorldmapController : MonoBehaviour {
 					MyInfo.selectedMap = mapId;
 				} else {
 					GameController.api.ShowNotice(Localization.Get("Comming Soon"));
+					GameController.api.ShowLoading (false);
 				}
 			}
 		}

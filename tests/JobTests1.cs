@@ -112,6 +112,7 @@ namespace Tests
             home.Show(false);
             home.Show(true);
             Assert.True(Play.Run(() => MyInfo.gold == 4321));
+            Assert.Equal("4321", gc.user.gold.text);
             Assert.False(MyInfo.needRefresh);
             Assert.False(home.starterPackage.activeSelf);
         }
@@ -204,6 +205,7 @@ namespace Tests
             Assert.False(world.locks[1].activeSelf);
             Play.Click("2", world.OpenMap);
             Assert.True(Play.Run(() => GameController.api.notice.content.text == "Comming Soon"));
+            Assert.False(GameController.api.loading.activeSelf);
         }
 
         [Fact]

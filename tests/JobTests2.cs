@@ -113,6 +113,8 @@ namespace Tests
             up.Upgrade();
             Assert.True(Play.Run(() => up.errorDetail.text == "NotEnoughStone"));
             Assert.Equal(7, MyInfo.stone);
+            up.Close();
+            Assert.True(MonstersController.chooseMonster == null || !MonstersController.chooseMonster.GetInvocationList().Any(d => d.Target == (object)up));
         }
 
         [Fact]
@@ -157,6 +159,12 @@ namespace Tests
             Assert.Equal(1500, MyInfo.gold);
             Assert.Equal("1500", GameController.api.user.gold.text);
             Assert.Equal("Stones", Play.ServerPlayer().Inbox.Single().Title);
+
+            mail.ReceiveInbox(); // tapped again: the server refuses, and no other row goes
+            Play.Frames(3);
+            mail.grid.GetComponentInChildren<InboxDetailRow>().SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            mail.ReceiveInbox();
+            Assert.True(Play.Run(() => mail.grid.transform.childCount == 0));
         }
 
         [Fact]

@@ -42,6 +42,8 @@ namespace Tests
             GooglePlayItem[] sms = shop.smsgrid.GetComponentsInChildren<GooglePlayItem>(false);
             Assert.Equal("15,000 VND", sms[1].price.text);
             Assert.Contains("OpenURL sms:9029?&body=GEM15%20" + MyInfo.userName + "\n", Output(sms[1].Buy));
+            shop.ShowCard();
+            Assert.False(shop.smsgrid.gameObject.activeInHierarchy || shop.inappgrid.gameObject.activeInHierarchy);
         }
 
         [Fact]
