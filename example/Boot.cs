@@ -32,6 +32,12 @@ namespace Example
             UnityHost.Reset();
             FillAssets();
             UnityHost.SceneLoader = scene => StandUpScene();
+            // The banner survives scene loads (DontDestroyOnLoad), so it is stood up once, here.
+            GameObject banner = new GameObject("Broadcast");
+            banner.SetActive(false);
+            banner.tag = "Broadcast";
+            Fill(banner.AddComponent<Broadcast>(), 0);
+            banner.SetActive(true);
             StandUpScene();
         }
 
@@ -65,12 +71,6 @@ namespace Example
             Fill(avatars, 0);
             avatars.slots = List<AvatarSlot>(detail.avatars, "slot", 6);
 
-            GameObject banner = new GameObject("Broadcast");
-            banner.SetActive(false);
-            banner.tag = "Broadcast";
-            Fill(banner.AddComponent<Broadcast>(), 0);
-            banner.SetActive(true);
-
             GameObject assets = new GameObject("AssetsHelper");
             assets.SetActive(false);
             Fill(assets.AddComponent<AssetsHelper>(), 0);
@@ -102,7 +102,11 @@ namespace Example
             ShopAvatar shopAvatar = Prefab<ShopAvatar>("Prefabs/ShopAvatar/ShopAvatar");
             shopAvatar.slots = List<AvatarSlot>(shopAvatar.gameObject, "slot", 6);
             Prefab<LuckySpinController>("Prefabs/Lucky/Lucky").itemAngles = new float[] { 0, 45, 90, 135, 180, 225, 270, 315 };
-            Prefab<UpgradeController>("Prefabs/Upgrade/Upgrade").monsterPrefab = Monsters();
+            UpgradeController upgrade = Prefab<UpgradeController>("Prefabs/Upgrade/Upgrade");
+            upgrade.monsterPrefab = Monsters();
+            upgrade.upgradeEff.gameObject.SetActive(false);
+            upgrade.upgradeSuccess.gameObject.SetActive(false);
+            upgrade.upgradeFail.gameObject.SetActive(false);
             TopController top = Prefab<TopController>("Prefabs/Top/Top");
             for (int i = 1; i <= 5; i++)
             {
@@ -136,6 +140,8 @@ namespace Example
             CheckIn checkIn = Prefab<CheckIn>("Prefabs/Checkin/Checkin");
             checkIn.DayPrefab = ItemPrefab<DayInfo>("Day");
             checkIn.receiveItems = List<ReceiveItem>(checkIn.receiveContainer, "receiveItem", 4);
+            checkIn.receiveItems.ForEach(item => item.gameObject.SetActive(false));
+            checkIn.receiveContainer.SetActive(false);
 
             WorldmapController worldmap = Prefab<WorldmapController>("Prefabs/Map/WorldMap");
             worldmap.startMapId = 1;

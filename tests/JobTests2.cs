@@ -94,7 +94,7 @@ namespace Tests
 
             up.Upgrade();
             Assert.True(Play.Run(() => MyInfo.GetMonster("0").level == 2));
-            Assert.True(up.upgradeSuccess.gameObject.activeSelf);
+            Assert.True(up.upgradeSuccess.gameObject.activeSelf && !up.upgradeFail.gameObject.activeSelf);
             Assert.True(Play.Run(() => !up.upgradeSuccess.gameObject.activeSelf));
             Assert.Equal(new[] { 900, 9 }, new[] { MyInfo.gold, MyInfo.stone });
             Assert.Equal("900", GameController.api.user.gold.text);
@@ -175,12 +175,13 @@ namespace Tests
             CheckIn checkIn = Play.Find<CheckIn>();
             Assert.True(Play.Run(() => checkIn.Table.transform.childCount == StandInServer.CheckInDays));
             DayInfo day1 = checkIn.Table.transform.Find("day1").GetComponent<DayInfo>();
-            Assert.False(day1.VSprite.gameObject.activeSelf || checkIn.isChecked);
+            Assert.False(day1.VSprite.gameObject.activeSelf || checkIn.isChecked || checkIn.receiveContainer.activeSelf);
 
             day1.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
             Assert.True(Play.Run(() => MyInfo.gold == 1100));
             Assert.True(checkIn.receiveContainer.activeSelf && day1.VSprite.gameObject.activeSelf);
             Assert.Equal(new[] { "gold", "x100" }, new[] { checkIn.receiveItems[0].item.spriteName, checkIn.receiveItems[0].qtyLabel.text });
+            Assert.False(checkIn.receiveItems[1].gameObject.activeSelf);
             Assert.Equal("1100", GameController.api.user.gold.text);
 
             checkIn.CloseReceive();

@@ -181,6 +181,7 @@ namespace Tests
             Assert.Equal(name, GameController.api.user.username.text);
             Assert.True(Wait(() => Play.Server.Requests.Contains("login")));
             Assert.Contains("main/login", Play.Server.Requests);
+            Assert.Single(UnityHost.SceneObjects(), g => g.GetComponent<Broadcast>() != null);
         }
 
         [Fact]
