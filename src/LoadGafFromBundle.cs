@@ -13,8 +13,8 @@ public class LoadGafFromBundle : MonoBehaviour
 
 	/// <summary>
 	/// The clip is drawn on spriteLayer (the result screen uses 18) and plays sequence at once. A
-	/// clip already here from an earlier Load is reused. Nothing is changed if the bundle's asset
-	/// holds no GAFMovieClip.
+	/// clip already here from an earlier Load is reused, set up again from the bundle asset's clip.
+	/// Nothing is changed if the bundle's asset holds no GAFMovieClip.
 	/// </summary>
 	public IEnumerator Load (int spriteLayer, string sequence)
 	{
@@ -34,6 +34,8 @@ public class LoadGafFromBundle : MonoBehaviour
 			if (clip == null) {
 				clip = gameObject.AddComponent<GAFMovieClip> ();
 			}
+			clip.initialize (asset.GetComponent<GAFMovieClip> ().asset);
+			clip.reload ();
 			clip.settings.spriteLayerValue = spriteLayer;
 			clip.setSequence (sequence, true);
 		}

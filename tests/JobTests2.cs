@@ -26,16 +26,13 @@ namespace Tests
 
             arena.ClickSearching();
             Assert.True(arena.searchingEffect.activeSelf && arena.stopBtn.activeSelf && !arena.startBtn.activeSelf);
-            arena.ClickStopSearching();
-            Assert.True(Play.Run(() => arena.countdown.gameObject.activeSelf && arena.startBtn.activeSelf));
-            Assert.False(arena.stopBtn.activeSelf || arena.searchingEffect.activeSelf);
+            arena.ClickStopSearching(); // the match was already sent: the stand-in cancels it
+            Assert.True(Play.Run(() => GameController.api.notice.gameObject.activeSelf && arena.startBtn.activeSelf));
+            Assert.Equal("Match cancel because someone refuse it!", GameController.api.notice.content.text);
+            Assert.False(arena.stopBtn.activeSelf || arena.searchingEffect.activeSelf || arena.countdown.gameObject.activeSelf);
             Assert.Equal("1000", arena.competitorElo.text);
             Assert.Equal(new[] { "ARS", "ARSS" }, Play.Server.Requests.Where(r => r.StartsWith("AR")));
-
-            // The rival refuses: the stand-in never sends CAM, so it is handed on as the client's SmartFox handler does.
-            NGUITools.Broadcast("OnExtensionResponse", new GamePackage("CAM"));
-            Assert.Equal("Match cancel because someone refuse it!", GameController.api.notice.content.text);
-            Assert.False(arena.countdown.gameObject.activeSelf);
+            Assert.Null(Play.ServerPlayer().Arena);
             Play.Frames(200);
             Assert.Null(Play.Find<VsController>());
             GameController.api.HideNotice();

@@ -191,6 +191,7 @@ namespace Tests
             GameController.api.ShowWaitingGame("1");
             WaitingGame room = GameController.api.waitingGame;
             Assert.True(Play.Run(() => room.petmovieright.GetComponent<GAFMovieClip>() != null, 60));
+            Assert.Equal(new[] { "0", "1" }, new[] { room.petmovieleft, room.petmovieright }.Select(p => p.GetComponent<GAFMovieClip>().asset.name));
             foreach (LoadGafFromBundle pet in new[] { room.petmovieleft, room.petmovieright })
             {
                 GAFMovieClip clip = pet.GetComponent<GAFMovieClip>();
@@ -203,6 +204,7 @@ namespace Tests
             GAFMovieClip loaded = null;
             Assert.True(Play.Run(() => (loaded = holder.GetComponentInChildren<GAFMovieClip>()) != null, 30));
             Assert.Equal("normal", loaded.currentSequence.name);
+            Assert.Equal("0", loaded.asset.name);
         }
 
         /// <summary>A tap on a widget: NGUI sends it OnClick.</summary>

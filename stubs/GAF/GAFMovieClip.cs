@@ -1,5 +1,5 @@
-// Plain stand-in for GAF's movie clip (GAF.Core.GAFMovieClip and the GAFInternal types it uses), for running the
-// game's scripts headless. Written from the callers in src/, not recalled from the real library. Nothing is
+// Plain stand-in for GAF's movie clip (GAF.Core.GAFMovieClip, the GAFInternal types it uses and the
+// GAF.Assets.GAFAnimationAsset it is set up from), for running the game's scripts headless. Written from the callers in src/, not recalled from the real library. Nothing is
 // drawn: a clip only moves its playhead frame by frame on simulated time, fires triggers, loops or stops.
 //
 // Frames are numbered along the clip's whole timeline, and each sequence is a slice of it, every slice
@@ -28,6 +28,14 @@ namespace GAFInternal.Data
     }
 }
 
+namespace GAF.Assets
+{
+    /// <summary>A clip's animation data; blank here, with the name of the bundle asset it came from.</summary>
+    public class GAFAnimationAsset : UnityEngine.Object
+    {
+    }
+}
+
 namespace GAFInternal.Core
 {
     public enum GAFWrapMode { Once, Loop }
@@ -47,6 +55,19 @@ namespace GAFInternal.Core
     public class GAFBaseClip : MonoBehaviour
     {
         public GAFAnimationPlayerSettings settings = new GAFAnimationPlayerSettings();
+        [SerializeField] GAF.Assets.GAFAnimationAsset animationAsset;
+
+        /// <summary>The animation asset the clip was set up from (blank here: it carries only its name).</summary>
+        public GAF.Assets.GAFAnimationAsset asset
+        {
+            get { return animationAsset; }
+        }
+
+        /// <summary>Sets the clip up from an animation asset; reload then rebuilds it.</summary>
+        public void initialize(GAF.Assets.GAFAnimationAsset asset)
+        {
+            animationAsset = asset;
+        }
 
         protected readonly List<KeyValuePair<uint, Action<GAFBaseClip>>> triggers = new List<KeyValuePair<uint, Action<GAFBaseClip>>>();
 

@@ -181,7 +181,10 @@ namespace StandIn
                     MatchRival(p, Int(param, "mi"), answer);
                     break;
                 case "ARSS":
+                    // The stop forgets the arena; a match already sent is cancelled, as a refused one is.
                     answer.Add(Ext("ARSS", Obj()));
+                    if (a != null) answer.Add(Ext("CAM", Obj()));
+                    p.Arena = null;
                     break;
                 case "LAC":
                     if (a != null) answer.Add(Ext("R_CT", Obj("aui", a.Me.Id, "rui", a.Rival.Id, "tog", a.Turn)));

@@ -160,7 +160,7 @@ namespace StandIn
                 type = "image/png";
                 return BlankPng;
             }
-            if (path.EndsWith(".android"))
+            if (path.StartsWith("/assetbundle/"))
             {
                 return BlankBundle;
             }

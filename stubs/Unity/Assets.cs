@@ -72,7 +72,7 @@ namespace UnityEngine
         public string error { get; private set; }
         public bool isDone { get { return true; } }
         public Texture2D texture { get { return new Texture2D(); } }
-        public AssetBundle assetBundle { get { return bundle ?? (bundle = new AssetBundle()); } }
+        public AssetBundle assetBundle { get { return error != null ? null : bundle ?? (bundle = new AssetBundle()); } }
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
         public void Dispose() { }
 
@@ -95,13 +95,13 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
-        // The bundles hold one clip each: here a blank prefab carrying a blank GAF clip.
+        // The bundles hold one clip each: here a blank prefab carrying a GAF clip set up from a blank animation
+        // asset that carries the asset's name.
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name) }; }
         public Object LoadAsset(string name)
         {
             GameObject prefab = UnityHost.NewPrefab(name);
-            Type clip = Type.GetType("GAF.Core.GAFMovieClip");
-            if (clip != null) prefab.AddComponent(clip);
+            prefab.AddComponent<GAF.Core.GAFMovieClip>().initialize(new GAF.Assets.GAFAnimationAsset { name = name });
             return prefab;
         }
         public void Unload(bool unloadAllLoadedObjects) { }
