@@ -1,6 +1,7 @@
 // Plain stand-in for GAF's movie clip (GAF.Core.GAFMovieClip, the GAFInternal types it uses and the
-// GAF.Assets.GAFAnimationAsset it is set up from), for running the game's scripts headless. Written from the callers in src/, not recalled from the real library. Nothing is
-// drawn: a clip only moves its playhead frame by frame on simulated time, fires triggers, loops or stops.
+// GAF.Assets.GAFAnimationAsset it is set up from), for running the game's scripts headless. Written from the
+// callers in src/, not recalled from the real library. Nothing is drawn: a clip only moves its playhead frame
+// by frame on simulated time, fires triggers, loops or stops.
 //
 // Frames are numbered along the clip's whole timeline, and each sequence is a slice of it, every slice
 // FramesPerSequence long. A trigger belongs to a timeline frame, so it fires only inside the sequence that holds
