@@ -92,6 +92,7 @@ public class AssetsHelper : MonoBehaviour
 		{
 			StartCoroutine (CheckInternetConnection(2));
 		}
+		www.Dispose ();
 	}
 
 	IEnumerator DownloadAssetList(string path){
@@ -105,7 +106,7 @@ public class AssetsHelper : MonoBehaviour
 					_localDataPath = "file:///" + _localDataPath;
 					StartCoroutine (DownloadAssetList (_localDataPath));
 				} else {
-					_downloadUrl = _lastestAsset;
+					_downloadUrl = new List<AssetInfo>(_lastestAsset);
 					isGetAssetList = true;
 					Request();
 				}
@@ -117,13 +118,15 @@ public class AssetsHelper : MonoBehaviour
 			}			
 
 		} else if (_www.error != null) {
+			_www.Dispose ();
 			if(File.Exists(_localDataPath)) {
 				Debug.Log("complete asset");
+				_localDataPath = "file:///" + _localDataPath;
+				StartCoroutine (DownloadAssetList (_localDataPath));
 			}
 			else{
 			NotifyText.text = "Your internet connection has trouble, please check and try again";
 			StartCoroutine(CheckInternetConnection(2));}
-			_www.Dispose ();
 			yield break;
 		}
 	}
@@ -320,21 +323,25 @@ public class AssetsHelper : MonoBehaviour
 			var file_path = _data.url.Replace(assetHost, String.Empty);
 			var full_file_path = Application.persistentDataPath + "/" +file_path;
 			if (!File.Exists (full_file_path)) {
-				_countResponse++;
-				PercentLabel.text = _countResponse*100 / totalFile + "%";
-				target = (float)_countResponse/totalFile;
 				WriteToFile(full_file_path, _data.bytes);
-				var datafile = Application.persistentDataPath + (isDemo ? "/data.txt" : "/devdata.txt");
-				File.WriteAllText(datafile, Json.Serialize(localAssetList));
-				if(_downloadUrl.Count > 0)
-				{
-					CallDownLoadAsset();
-				}
+			}
+			_countResponse++;
+			PercentLabel.text = _countResponse*100 / totalFile + "%";
+			target = (float)_countResponse/totalFile;
+			var datafile = Application.persistentDataPath + (isDemo ? "/data.txt" : "/devdata.txt");
+			File.WriteAllText(datafile, Json.Serialize(localAssetList));
+			if(_downloadUrl.Count > 0)
+			{
+				CallDownLoadAsset();
 			}
 
 			_data.Dispose();
 
 			yield break;			
+		}
+		else if(_downloadUrl.Count > 0)
+		{
+			CallDownLoadAsset();
 		}
 	}
 

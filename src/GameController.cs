@@ -92,6 +92,10 @@ public class GameController : MonoBehaviour
 
     void OnDestroy()
     {
+        if (sfs != null)
+        {
+            sfs.Disconnect();
+        }
         Manager.Client.EndSession();
         OfflineServer.ExtensionResponse -= HandleExtensionResponse;
         GameService.extensionResponse -= HandleServiceResponse;
@@ -105,8 +109,8 @@ public class GameController : MonoBehaviour
             // main thread.
             sfs.ProcessEvents();
         }
-        // Pressing Space sends a "demomsg" request; this needs sfs to be set by LogInSfs first.
-        if (Input.GetKeyUp(KeyCode.Space))
+        // Pressing Space sends a "demomsg" request once LogInSfs has set sfs.
+        if (sfs != null && Input.GetKeyUp(KeyCode.Space))
         {
             GamePackage param = new GamePackage("demomsg");
             SendRequest(param);

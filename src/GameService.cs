@@ -87,5 +87,6 @@ public class GameService : MonoBehaviour
             StopCoroutine("ReceiveResponseData");
             GameController.api.ShowNotice("Server is under maintenance, please come back in 60 minutes");
         }
+        gameService.Dispose();
 	}
 }

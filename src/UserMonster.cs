@@ -28,12 +28,13 @@ public class UserMonster
 	}
 	
 	/// <summary>
-	/// Default level 1. items stays null, so UpdateItems with a non-dictionary throws here.
+	/// Default level 1 and no items.
 	/// </summary>
 	public UserMonster (string mid)
 	{
 		monsterId = mid;
 		level = 1;
+		items = new Dictionary<string, object>();
 	}
 	
 	public static List<UserMonster> Parse (System.Collections.IList data)

@@ -157,6 +157,51 @@ namespace Tests
             assets = Play.Find<AssetsHelper>();
             Assert.True(Play.Run(() => assets.NotifyText.text == "Checking completed, load game now", 60));
             Assert.Equal("0%", assets.PercentLabel.text);
+
+            // The list server is down: the local list stands.
+            Play.Boot(device);
+            assets = Play.Find<AssetsHelper>();
+            Offline(() => Play.Frames(3));
+            Assert.Equal("Checking completed, load game now", assets.NotifyText.text);
+
+            // No local list, the files already there: each still counts and the next one follows.
+            File.Delete(Path.Combine(Application.persistentDataPath, "data.txt"));
+            Play.Boot(device);
+            assets = Play.Find<AssetsHelper>();
+            Assert.True(Play.Run(() => assets.NotifyText.text == "Download completed, load game now ", 300));
+            Assert.Equal("100%", assets.PercentLabel.text);
+
+            // The first download fails: the next one is still fetched.
+            Play.Boot();
+            Play.Frames(1);
+            Offline(() => Play.Frames(1));
+            Play.Frames(3);
+            string folder = Path.Combine(Application.persistentDataPath, "assets");
+            Assert.False(File.Exists(Path.Combine(folder, "Localization", "Localization.txt")));
+            Assert.True(File.Exists(Path.Combine(folder, "StoreItem", "storeItem.txt")));
+
+            // The connection drops after the first file: once it is back, the rest is fetched.
+            Play.Boot();
+            assets = Play.Find<AssetsHelper>();
+            Play.Frames(2);
+            Offline(() => Play.Frames(90));
+            Assert.True(Play.Run(() => assets.NotifyText.text == "Download completed, load game now ", 300));
+            Assert.Equal("100%", assets.PercentLabel.text);
+        }
+
+        /// <summary>Runs the action with the asset server and the reachability check out of reach.</summary>
+        static void Offline(Action action)
+        {
+            string hosts = Environment.GetEnvironmentVariable("GAME_HOSTS");
+            try
+            {
+                Environment.SetEnvironmentVariable("GAME_HOSTS", "assets-server.example=127.0.0.1:1;google.com=127.0.0.1:1;" + hosts);
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_HOSTS", hosts);
+            }
         }
 
         [Fact]

@@ -449,8 +449,9 @@ namespace Tests
             Assert.Equal(1, MyInfo.addMonster("3").level);
             Assert.Equal(1, MyInfo.GetMonster("3").level);
             Assert.Equal(owned, MyInfo.monsters.Count);
-            MyInfo.addMonster("5");
+            MyInfo.addMonster("5").UpdateItems(null);
             Assert.Equal(owned + 1, MyInfo.monsters.Count);
+            Assert.Empty(MyInfo.GetMonster("5").items);
 
             Assert.Equal("on", MyInfo.GetSound());
             Assert.Equal("off", MyInfo.ChangeSound());
