@@ -162,6 +162,7 @@ public class ArenaDiamondController : BaseDiamondController
     {
         turnClip.gameObject.SetActive(true);
         turnClip.setSequence(logic.isMyTurn ? "player" : "enemy", true);
+        turnClip.removeAllTriggers();
         // The trigger fires one frame before the sequence ends, so the clip is hidden before it
         // can loop.
         turnClip.addTrigger((onStopTurnEff), turnClip.currentSequence.endFrame - 1);
@@ -628,7 +629,7 @@ public class ArenaDiamondController : BaseDiamondController
     }
 
     /// <summary>
-    /// Hides every action icon of this type back into the pool, but removes only the first entry
+    /// Hides the first action icon of this type back into the pool and removes the first entry
     /// from the active list.
     /// </summary>
     public void HideActionPiece(int type)
@@ -639,6 +640,7 @@ public class ArenaDiamondController : BaseDiamondController
             {
                 actionP.gameObject.SetActive(false);
                 actionPieces.Add(actionP);
+                break;
             }
         }
 
@@ -896,6 +898,7 @@ public class ArenaDiamondController : BaseDiamondController
         {
             flyPieceController = _listFlyPiece[0];
             _listFlyPiece.RemoveAt(0);
+            flyPieceController.transform.parent = piece.transform;
         }
         flyPieceController.transform.localPosition = new Vector3(0, 22, 0);       
         flyPieceController.transform.parent = iconPanel.transform;

@@ -31,7 +31,7 @@ public class AutoIncreaseSlider : MonoBehaviour
 				else
 					_step = 1;
 			}
-			if (!_target.Equals (currentSlider)) {
+			if (System.Math.Abs (_target - currentSlider) >= 1) {
 				if (_target > currentSlider) {	
 					
 					if (currentSlider + _step <= _target)
@@ -57,6 +57,7 @@ public class AutoIncreaseSlider : MonoBehaviour
 				}
 				
 			} else {
+				_slider.fillAmount = (float)(_target / 100);
 				_step = 0;
 				_target = -1;
 			}

@@ -560,7 +560,7 @@ public class DiamondController : BaseDiamondController
     }
 
     /// <summary>
-    /// Hides every action icon of this type back into the pool, but removes only the first entry
+    /// Hides the first action icon of this type back into the pool and removes the first entry
     /// from the active list.
     /// </summary>
     public void HideActionPiece(int type)
@@ -571,6 +571,7 @@ public class DiamondController : BaseDiamondController
             {
                 actionP.gameObject.SetActive(false);
                 actionPieces.Add(actionP);
+                break;
             }
         }
 

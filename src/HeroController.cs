@@ -181,6 +181,7 @@ public class HeroController : MonoBehaviour
 				hero.setAnimationWrapMode (GAFWrapMode.Once);
 				hero.setSequence ("hurt");
 				Blood (activeBlood);
+				shield.removeAllTriggers ();
 				if (!string.IsNullOrEmpty (_curAmorEffect)) {
 						shield.settings.wrapMode = GAFWrapMode.Once;
 						shield.setSequence (_curAmorEffect);
@@ -330,6 +331,7 @@ public class HeroController : MonoBehaviour
 		{
 				angryEffect.gameObject.SetActive (true);
 				angryEffect.gotoAndPlay (1);
+				angryEffect.removeAllTriggers ();
 				angryEffect.addTrigger (onStopAngryEffect, angryEffect.currentSequence.endFrame - 1);
 		}
 	

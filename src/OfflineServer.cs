@@ -241,9 +241,9 @@ public class OfflineServer
     }
 
     /// <summary>
-    /// A swap that creates no match is undone silently. No response is sent and _canPlay stays
-    /// false. A matching swap starts a fresh playingIndex and records the "swape" action before the
-    /// cascade.
+    /// A swap that creates no match is undone silently: no response is sent and _canPlay is set
+    /// back so the player can try again. A matching swap starts a fresh playingIndex and records the
+    /// "swape" action before the cascade.
     /// </summary>
     public void handleSwapDiamondEvent(Piece diamond1, Piece diamond2)
     {
@@ -252,6 +252,7 @@ public class OfflineServer
         {
             //this player doesn't have enough requirement to process so swap back diamond
             swapPiece(diamond1, diamond2);
+            _canPlay = true;
         }
         else
         {
@@ -438,7 +439,8 @@ public class OfflineServer
 
     /// <summary>
     /// Expects "dl" as "row,col;row,col". _canPlay is cleared before anything else so a second
-    /// request arriving mid-move is dropped. It is set back to true only in SendRespone_ChangeTurn.
+    /// request arriving mid-move is dropped. It is set back by a swap that makes no match, and by
+    /// SendRespone_ChangeTurn when the turn is the player's.
     /// </summary>
     public void SwapDiamond(GamePackage gp)
     {
@@ -521,7 +523,7 @@ public class OfflineServer
 
     private void SendRespone_ChangeTurn()
     {
-        _canPlay = true;
+        _canPlay = activeTeam == 1;
         PlayerInfoOfflineServer apI = (PlayerInfoOfflineServer)playerInfos[activePlayer];
         PlayerInfoOfflineServer rpI = (PlayerInfoOfflineServer)playerInfos[rivalsPlayer];
 
@@ -1639,9 +1641,9 @@ public class OfflineServer
         activeSkillInfoStr.Append(',');
         activeSkillInfoStr.Append(rivalsPlayerInfo.blood <= 0 ? 1 : 0);
         receivePackage.addParam("assi",activeSkillInfoStr.ToString());
-        // The end-game check runs before R_ASK is sent, so a lethal skill's R_GRS goes out first.
-        checkDeadForRival();
+        // R_ASK is sent before the end-game check, so a lethal skill's R_GRS follows it.
         ExtensionResponse(receivePackage);
+        checkDeadForRival();
     }
 
     private void ResetDiamondMultipleValue()

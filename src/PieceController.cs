@@ -32,10 +32,9 @@ public class PieceController : MonoBehaviour
 
     void OnDisable()
     {
-        // Resets the scale and stops tweens so a reused piece does not come back mid-shake.
+        // Resets the scale and stops the shake so a reused piece does not come back mid-shake.
         pieceSprite.gameObject.transform.localScale = new Vector3(1, 1, 1);
-        // iTween.Stop() with no target stops every iTween in the scene, not only this piece's.
-        iTween.Stop();
+        iTween.Stop(pieceSprite.gameObject);
     }
 
     public void Shake()
@@ -125,7 +124,7 @@ public class PieceController : MonoBehaviour
         }
         else
         {
-            iTween.Stop();
+            iTween.Stop(pieceSprite.gameObject);
             pieceSprite.gameObject.transform.localScale = new Vector3(1, 1, 1);
         }
         if (isPressed)

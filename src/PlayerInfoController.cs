@@ -52,8 +52,8 @@ public class PlayerInfoController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Resets rage, magic, physic and the physical shield to zero. magicShield is not zeroed here,
-	/// only its label. maxblood of zero gives a NaN or infinite fill.
+	/// Resets rage, magic, physic and both shields to zero. maxblood of zero gives a NaN or infinite
+	/// fill.
 	/// </summary>
 	public void SetInfo (float bl, float maxblood, float maxangry)
 	{
@@ -64,6 +64,7 @@ public class PlayerInfoController : MonoBehaviour
 		maxAngry = maxangry;
 		physic = 0;
 		physicShield = 0;
+		magicShield = 0;
 
 		physicShieldValue.text = "0";
 		magicShieldValue.text = "0";

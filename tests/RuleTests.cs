@@ -108,14 +108,13 @@ namespace Tests
         }
 
         [Fact]
-        public void ASwapWithoutARunIsUndoneUnansweredAndTheTurnWaits()
+        public void ASwapWithoutARunIsUndoneUnansweredAndTheTurnGoesOn()
         {
             Hunt("1", "135", "3,0,2;3,2,2;3,3,2");
             string board = OfflineServer.api.ParseDiamondBoardString();
             Assert.Empty(Send("SD", "dl", "0,0;0,1"));
             Assert.Equal(board, OfflineServer.api.ParseDiamondBoardString());
-            // Until the turn changes, a swap is dropped, even a legal one.
-            Assert.Empty(Send("SD", "dl", "3,0;3,1"));
+            Assert.True(Send("SD", "dl", "3,0;3,1").Single().Contain("al"));
         }
 
         [Fact]

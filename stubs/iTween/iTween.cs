@@ -1,7 +1,7 @@
 // Plain stand-in for iTween, for running the game's scripts headless. Written from the callers in src/, not
 // recalled from the real library. Each call adds a tween component to the target; it waits "time" seconds of
 // simulated time, sets the end value (position or rotation; a shake changes nothing), removes itself and sends
-// "oncomplete" to "oncompletetarget" (or the target). A tween with a "looptype" runs until Stop().
+// "oncomplete" to "oncompletetarget" (or the target). A tween with a "looptype" runs until Stop(target).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,18 +46,13 @@ public class iTween : MonoBehaviour
         Launch(target, Kind.ShakeScale, args);
     }
 
-    /// <summary>Stops every tween in the scene.</summary>
-    public static void Stop()
+    /// <summary>Stops the target's tweens.</summary>
+    public static void Stop(GameObject target)
     {
-        foreach (GameObject go in new List<GameObject>(UnityHost.SceneObjects()))
+        foreach (iTween tween in target.GetComponents<iTween>())
         {
-            if (go == null)
-                continue;
-            foreach (iTween tween in go.GetComponents<iTween>())
-            {
-                tween.enabled = false;
-                Destroy(tween);
-            }
+            tween.enabled = false;
+            Destroy(tween);
         }
     }
 
