@@ -109,8 +109,9 @@ public class FreeGoldController : MonoBehaviour
     {
         if (canView)
         {
-            // Subscribes just before showing the ad; the handler unsubscribes itself so one video
-            // grants one reward request.
+            // Subscribes once just before showing the ad; the handler unsubscribes itself so one
+            // video grants one reward request.
+            AdsManager.onRewardVideoCompleted -= onRewardVideoCompleted;
             AdsManager.onRewardVideoCompleted += onRewardVideoCompleted;
             AdsManager.api.ShowRewardedVideo();
         }

@@ -89,8 +89,8 @@ public class MailController : MonoBehaviour
 		void RemoveInbox (string id)
 		{
 
-				// There is nothing to remove from an empty list.
-				if (_inboxs.Count.Equals (0)) {
+				// There is nothing to remove before the first list reply or from an empty list.
+				if (_inboxs == null || _inboxs.Count.Equals (0)) {
 						return;
 				}
 

@@ -26,11 +26,11 @@ public class MapController : MonoBehaviour
 				mapInfo = GameConfig.api.mapConfig [mapId] as MapInfo;
 				if (mapInfo != null) {
 						for (int i=1; i <= mapInfo.totalNode; i++) {
-								GameObject node = transform.Find ("Node" + i).gameObject;
+								Transform node = transform.Find ("Node" + i);
 								if (node != null) {
 										long index = mapInfo.startNode + i - 1;
 										node.name = "Node" + index;
-										DrawNode (node, index);
+										DrawNode (node.gameObject, index);
 								}
 						}
 				}
@@ -49,8 +49,10 @@ public class MapController : MonoBehaviour
 		{
 				for (int i=1; i <= mapInfo.totalNode; i++) {
 						long index = mapInfo.startNode + i - 1;
-						GameObject node = transform.Find ("Node" + index).gameObject;
-						DrawNode (node, index);
+						Transform node = transform.Find ("Node" + index);
+						if (node != null) {
+								DrawNode (node.gameObject, index);
+						}
 				}
 		}
 	
@@ -93,6 +95,10 @@ public class MapController : MonoBehaviour
 						}
 						StartCoroutine (LoadMonster(monsterContainer, (int)nodeId));
 				}else {
+						Transform oldTexture = gameobj.transform.Find ("texture");
+						if (oldTexture != null) {
+								Destroy (oldTexture.gameObject);
+						}
 						GameObject childTexture = NGUITools.AddChild (gameobj);
 						childTexture.name = "texture";
 						UITexture texture = childTexture.AddComponent<UITexture> ();

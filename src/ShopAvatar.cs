@@ -20,10 +20,13 @@ public class ShopAvatar : MonoBehaviour {
 		// With an empty shop this is 0 and the label reads "1/0".
 		totalPage = GameConfig.api.ShopAvatars.Count / slots.Count + ((GameConfig.api.ShopAvatars.Count%slots.Count) > 0 ?1:0);
 		DrawPageNumber ();
-		// Static event; the subscription is never removed in this class, so it outlives a
-		// destroyed shop.
+		// Static event; the subscription is removed in OnDestroy so it does not outlive the shop.
 		AvatarSlot.onClick += onSelectedAvatar;
 		LoadPage ();
+	}
+
+	void OnDestroy () {
+		AvatarSlot.onClick -= onSelectedAvatar;
 	}
 
 	void onSelectedAvatar (int id){

@@ -37,6 +37,7 @@ public class WorldmapController : MonoBehaviour {
 	public void CalculateMap(){
 		for (uint i=startMapId; i<=endMapId; i++){
 			locks[i-1].SetActive(true);
+			arrow[i - startMapId].SetActive(false);
 			MapInfo mapInfo = GameConfig.api.mapConfig[i] as MapInfo;
 			if(mapInfo != null){
 				if(MyInfo.currentNode + 1 >= mapInfo.startNode){
@@ -45,12 +46,13 @@ public class WorldmapController : MonoBehaviour {
 			} 
 		}
 		
-		// Arrows are placed only while the last map still has unplayed nodes. The arrow goes on
-		// the last unlocked map, and k is clamped to 0 when even the first map is locked.
+		// Every arrow is cleared above; one is placed only while the last map still has unplayed
+		// nodes. It goes on the last unlocked map, and k is clamped to 0 when even the first map is
+		// locked.
 		MapInfo info = GameConfig.api.mapConfig[endMapId] as MapInfo;
 		if(MyInfo.currentNode + 1 < (info.startNode + info.totalNode)){
 			int j = 0;
-			int k = 0;
+			int k = (int)(endMapId - startMapId);
 			for (uint i=startMapId; i<=endMapId; i++){
 				MapInfo mapInfo = GameConfig.api.mapConfig[i] as MapInfo;
 				
@@ -64,7 +66,7 @@ public class WorldmapController : MonoBehaviour {
 				}
 				j++;
 			}
-			// k stays 0 if every map is unlocked, so the arrow then points at the first map.
+			// k stays at the last map if every map is unlocked.
 			k = k >= 0? k : 0;
 			arrow[k].SetActive(true);
 		}

@@ -198,11 +198,13 @@ namespace Tests
             Assert.False(world.gameObject.activeSelf);
             GameController.api.waitingGame.Close();
             Assert.True(world.gameObject.activeSelf);
+            Assert.Single(node3.Cast<Transform>(), c => c.name == "texture");
 
             MyInfo.currentNode = 3;
             world.CloseMap();
             Assert.True(world.worldmapContainer.activeSelf);
             Assert.False(world.locks[1].activeSelf);
+            Assert.True(world.arrow[1].activeSelf && !world.arrow[0].activeSelf);
             Play.Click("2", world.OpenMap);
             Assert.True(Play.Run(() => GameController.api.notice.content.text == "Comming Soon"));
             Assert.False(GameController.api.loading.activeSelf);

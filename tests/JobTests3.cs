@@ -79,6 +79,8 @@ namespace Tests
             Assert.True(MyInfo.HasAvatar(3));
             Assert.Contains(3, Play.ServerPlayer().Avatars);
             Assert.Equal(1, Play.Server.Requests.Count(r => r == "main/buy_avatar"));
+            shop.Close();
+            Assert.True(AvatarSlot.onClick == null || !AvatarSlot.onClick.GetInvocationList().Any(d => d.Target == (object)shop));
         }
 
         [Fact]
