@@ -88,17 +88,13 @@ public class MapController : MonoBehaviour
 		{
 				Node node = GameConfig.api.GetNode (nodeId.ToString ());
 				GameObject monsterContainer = gameobj.transform.Find ("Monster").gameObject;
+				Transform oldTexture = gameobj.transform.Find ("texture");
+				if (oldTexture != null) {
+						Destroy (oldTexture.gameObject);
+				}
 				if (nodeId == MyInfo.currentNode + 1) {
-						Transform childTexture = gameobj.transform.Find ("texture");
-						if (childTexture != null) {
-								Destroy (childTexture.gameObject);
-						}
 						StartCoroutine (LoadMonster(monsterContainer, (int)nodeId));
 				}else {
-						Transform oldTexture = gameobj.transform.Find ("texture");
-						if (oldTexture != null) {
-								Destroy (oldTexture.gameObject);
-						}
 						GameObject childTexture = NGUITools.AddChild (gameobj);
 						childTexture.name = "texture";
 						UITexture texture = childTexture.AddComponent<UITexture> ();

@@ -56,8 +56,6 @@ public class WorldmapController : MonoBehaviour {
 			for (uint i=startMapId; i<=endMapId; i++){
 				MapInfo mapInfo = GameConfig.api.mapConfig[i] as MapInfo;
 				
-				arrow[j].SetActive(false);
-				
 				if(mapInfo != null){
 					if(MyInfo.currentNode + 1 < mapInfo.startNode){
 						k = j - 1;
