@@ -1,4 +1,4 @@
-// Rule tests: the rules the jobs rest on. The boss hunt's offline board (matches, legal moves,
+// Rule tests: the boss hunt's offline board (matches, legal moves,
 // cascade and refill, the boss's move, damage and armour, the end), Config's scaling, GameConfig's
 // parsing and look-ups, the answer parsing of the hunt and arena logic, MyInfo's updates,
 // Encryptor with ProcessSecretKey, and ServiceUtil's error paths.

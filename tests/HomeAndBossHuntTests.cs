@@ -1,4 +1,4 @@
-// Jobs 1-7 of the plan (start, log in, home and help, profile, world map, waiting room, boss hunt),
+// The start, log in, home and help, profile, world map, waiting room and boss hunt,
 // each driven as a player drives it, through the example's boot against the stand-in server.
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class JobTests1
+    public class HomeAndBossHuntTests
     {
         [Fact]
         public void Start_BootObjectsUp_ConfigParsed_LoginStartsByItself()

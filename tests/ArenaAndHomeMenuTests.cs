@@ -1,4 +1,4 @@
-// One test a job for jobs 8 to 13 (arena, upgrade, lucky spin, mail, daily check-in, leaderboard),
+// One test each for the arena, upgrade, lucky spin, mail, daily check-in and leaderboard,
 // each driven the way a player drives it, against the stand-in server.
 using System;
 using System.Linq;
@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class JobTests2
+    public class ArenaAndHomeMenuTests
     {
         [Fact]
         public void ArenaSearchesStopsIsCancelledThenPlaysAMatchToItsResult()

@@ -1,4 +1,4 @@
-// Jobs 14 to 20: the gem shop, the avatar shop, the starter package, free gold, the asset check,
+// The gem shop, the avatar shop, the starter package, free gold, the asset check,
 // the server's messages and the monster clips from asset bundles, driven the way a player drives them.
 using System;
 using System.IO;
@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class JobTests3
+    public class ShopAndAssetTests
     {
         [Fact]
         public void GemShopListsInAppItemsRefusesUnpaidAndCardAndOpensSms()
