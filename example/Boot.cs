@@ -3,7 +3,6 @@
 // for its scene references and the few inspector values a script needs), stands the boot objects up
 // and runs frames. The tests reuse it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using StandIn;
