@@ -1,5 +1,5 @@
 // Part of the SmartFox 2X client API replacement (namespace Sfs2X.Entities): the user and room
-// the events carry, as interfaces with plain implementing classes.
+// the events carry, as interfaces, and a plain class for the user.
 namespace Sfs2X.Entities
 {
     public interface User
@@ -27,17 +27,5 @@ namespace Sfs2X.Entities
         public int Id { get; }
         public string Name { get; }
         public bool IsItMe { get; }
-    }
-
-    public class SFSRoom : Room
-    {
-        public SFSRoom(string name, string groupId)
-        {
-            Name = name;
-            GroupId = groupId;
-        }
-
-        public string Name { get; }
-        public string GroupId { get; }
     }
 }

@@ -14,7 +14,6 @@ namespace Sfs2X.Entities.Data
         int GetInt(string key);
         string GetUtfString(string key);
         bool GetBool(string key);
-        ISFSObject GetSFSObject(string key);
         void PutInt(string key, int val);
         void PutUtfString(string key, string val);
         void PutBool(string key, bool val);
@@ -31,7 +30,6 @@ namespace Sfs2X.Entities.Data
         public int GetInt(string key) { return Get<int>(key); }
         public string GetUtfString(string key) { return Get<string>(key); }
         public bool GetBool(string key) { return Get<bool>(key); }
-        public ISFSObject GetSFSObject(string key) { return Get<ISFSObject>(key); }
 
         public void PutInt(string key, int val) { data[key] = val; }
         public void PutUtfString(string key, string val) { data[key] = val; }

@@ -1,10 +1,7 @@
 // Part of the SmartFox 2X client API replacement (namespace Sfs2X.Util): turns an SFSObject into
 // a JSON object and back, as the replacement's wire format carries it (int -> JSON integer,
-// string -> JSON string, bool -> true/false, nested SFSObject -> object). Shared with the
-// stand-in server.
+// string -> JSON string, bool -> true/false, nested SFSObject -> object).
 using System;
-using System.IO;
-using System.Text;
 using System.Text.Json;
 using Sfs2X.Entities.Data;
 
@@ -12,16 +9,6 @@ namespace Sfs2X.Util
 {
     public static class SFSWire
     {
-        public static string ToJson(SFSObject obj)
-        {
-            MemoryStream stream = new MemoryStream();
-            using (Utf8JsonWriter w = new Utf8JsonWriter(stream))
-            {
-                Write(w, obj);
-            }
-            return Encoding.UTF8.GetString(stream.ToArray());
-        }
-
         public static SFSObject FromJson(JsonElement e)
         {
             SFSObject obj = new SFSObject();

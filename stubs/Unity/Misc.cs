@@ -38,7 +38,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)UnityHost.time; } }
         public static float deltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return (float)UnityHost.realtime; } }
         public static float timeScale { get; set; } = 1f;
     }
 
@@ -54,8 +53,6 @@ namespace UnityEngine
         static System.Random rng = new System.Random();
         public static void InitState(int seed) { rng = new System.Random(seed); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-        public static float value { get { return (float)rng.NextDouble(); } }
     }
 
     public static class PlayerPrefs
