@@ -377,8 +377,8 @@ namespace Tests
             GameController.api.SendRoomRequest(gp, MyInfo.currentRoom);
             Assert.True(Play.Run(() => logic.isDead));
             ActivePieceInfo hit = logic.activePieceInfos[0];
-            Assert.Contains(hit.type, new[] { 2, 4 });
-            Assert.Equal(-40 * hit.amount, hit.activeBlood);
+            Assert.Contains(hit.type, new[] { PieceType.Physic, PieceType.Magic });
+            Assert.Equal(-StandInServer.GemDamage * hit.amount, hit.activeBlood);
             Assert.Equal(0, hit.currentBlood);
             Assert.False(logic.isAngry);
 

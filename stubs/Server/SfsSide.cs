@@ -325,8 +325,8 @@ namespace StandIn
 
             List<string> pp = new List<string>();
             bool full = act.Angry >= Side.MaxAngry;
-            if (act.Physic > 0) pp.Add(Hit(riv, 2, act.Physic, ref riv.PhysicShield, full));
-            if (riv.Blood > 0 && act.Magic > 0) pp.Add(Hit(riv, 4, act.Magic, ref riv.MagicShield, full));
+            if (act.Physic > 0) pp.Add(Hit(riv, PieceType.Physic, act.Physic, ref riv.PhysicShield, full));
+            if (riv.Blood > 0 && act.Magic > 0) pp.Add(Hit(riv, PieceType.Magic, act.Magic, ref riv.MagicShield, full));
             act.Physic = act.Magic = 0;
             if (pp.Count > 0)
             {
@@ -342,16 +342,16 @@ namespace StandIn
         {
             switch (type)
             {
-                case 1:
+                case PieceType.Blood:
                     int heal = Math.Min(20 * count, Side.MaxBlood - s.Blood);
                     s.Blood += heal;
                     return heal;
-                case 2: return s.Physic += count;
-                case 3:
+                case PieceType.Physic: return s.Physic += count;
+                case PieceType.Angry:
                     s.Angry = Math.Min(Side.MaxAngry, s.Angry + 10 * count);
                     return 10 * count;
-                case 4: return s.Magic += count;
-                case 5:
+                case PieceType.Magic: return s.Magic += count;
+                case PieceType.PhysicAmor:
                     s.PhysicShield += 10 * count;
                     return 10 * count;
                 default:
