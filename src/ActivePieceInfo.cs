@@ -22,17 +22,17 @@ public class ActivePieceInfo {
 	public void SetValueWithString(string infoString){
 		string[] infoArr = infoString.Split (',');
 		switch(int.Parse(infoArr[0])){
-		case 4:
+		case PieceType.Magic:
 			ParseMagic(infoArr);
 			break;	
-		case 2:
+		case PieceType.Physic:
 			ParsePhysic(infoArr);
 			break;
 		}
 	}
 
 	private void ParseMagic(string[] infoArr){
-		type = 4;
+		type = PieceType.Magic;
 		amount = int.Parse(infoArr[1]);
 		activeBlood = int.Parse(infoArr[2]);
 		currentBlood = int.Parse(infoArr[3]);
@@ -41,7 +41,7 @@ public class ActivePieceInfo {
 	}
 	
 	private void ParsePhysic(string[] infoArr){
-		type = 2;
+		type = PieceType.Physic;
 		amount = int.Parse(infoArr[1]);
 		activeBlood = int.Parse(infoArr[2]);
 		currentBlood = int.Parse(infoArr[3]);

@@ -162,23 +162,23 @@ public class ArenaPlayLogic : BaseLogicPlay
     {
         activePieceInfos.Clear();
         isAngry = false;
-        var t = activePieceInfoString.Split(new[] { ';' });
-        for (int i = 0; i < t.Length; i++)
+        var pieceInfors = activePieceInfoString.Split(new[] { ';' });
+        for (int i = 0; i < pieceInfors.Length; i++)
         {
-            string str = t[i];
-            if (i == t.Length - 1)
+            string pieceInfor = pieceInfors[i];
+            if (i == pieceInfors.Length - 1)
             {
-                isDead = t[i].Equals("1");
+                isDead = pieceInfors[i].Equals("1");
             }
-            else if (i == t.Length - 2)
+            else if (i == pieceInfors.Length - 2)
             {
-                isAngry = t[i].Equals("1");
+                isAngry = pieceInfors[i].Equals("1");
             }
             else
             {
-                var p = new ActivePieceInfo();
-                p.SetValueWithString(str);
-                activePieceInfos.Add(p);
+                var pieceInfo = new ActivePieceInfo();
+                pieceInfo.SetValueWithString(pieceInfor);
+                activePieceInfos.Add(pieceInfo);
             }
         }
     }

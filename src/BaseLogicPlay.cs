@@ -11,8 +11,8 @@ public class BaseLogicPlay
     public Hashtable leftTeam;
     public Hashtable rightTeam;
     public string newDiamondBoardStr=string.Empty;
-    protected Hashtable dx = new Hashtable();
-    protected Hashtable dy = new Hashtable();
+    protected Hashtable methlist = new Hashtable();
+    protected Hashtable paramDec = new Hashtable();
     public string nodeId;
     public bool isMyTurn;
     public Hashtable playerInfos = new Hashtable();

@@ -59,27 +59,27 @@ public class DiamondAction
 			List<Piece> pieceLst = (List<Piece>)_diaHash[diatype];
 			switch(diatype)
 			{
-				case 5:
+				case PieceType.PhysicAmor:
 				ParsePhysicAmorDia(player, pieceLst);
 				break;
 				
-				case 6:
+				case PieceType.MagicAmor:
 				ParseMagicAmorDia(player, pieceLst);
 				break;
 				
-				case 2:
+				case PieceType.Physic:
 				ParsePhysicDia(player, pieceLst);
 				break;
 				
-				case 3:
+				case PieceType.Angry:
 				ParseAngryDia(player, pieceLst);
 				break;
 				
-				case 1:
+				case PieceType.Blood:
 				ParseBloodDia(player, pieceLst);
 				break;
 				
-				case 4:
+				case PieceType.Magic:
 				ParseMagicDia(player, pieceLst);
 				break;
 			}

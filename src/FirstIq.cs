@@ -16,19 +16,19 @@ public static class FirstIq {
 	public static void SetInfo(string info){
 		// Cleared first so repeated calls replace the groups instead of appending to them.
 		DiamondPriorityList.Clear();
-		string[] array = info.Split(';');
-		WorstAngryPriority = float.Parse(array[0]);
-		ShootPriority = float.Parse(array[1]);
-		LimitBossBloodPercent = float.Parse(array[2]);
-		string[] list = array[3].Split(',') ;
+		string[] parts = info.Split(';');
+		WorstAngryPriority = float.Parse(parts[0]);
+		ShootPriority = float.Parse(parts[1]);
+		LimitBossBloodPercent = float.Parse(parts[2]);
+		string[] list = parts[3].Split(',') ;
 		foreach (string item in list)
 		{
 			string[] subList = item.Split('#');
-			List<float> temp = new List<float>();
+			List<float> group = new List<float>();
 			foreach(string el in subList){
-				temp.Add(float.Parse(el));
+				group.Add(float.Parse(el));
 			}
-			DiamondPriorityList.Add(temp);
+			DiamondPriorityList.Add(group);
 		}
 	}
 }

@@ -15,13 +15,13 @@ public class HuntBossLogic : BaseLogicPlay
 	{
 		
 		System.Type thisType = this.GetType();
-		MethodInfo[] t = thisType.GetMethods();
-		foreach (MethodInfo minfo in t) {
+		MethodInfo[] methods = thisType.GetMethods();
+		foreach (MethodInfo minfo in methods) {
 			ParameterInfo[] pinfo = minfo.GetParameters();
-			if (!dx.Contains(minfo.Name)) 
+			if (!methlist.Contains(minfo.Name)) 
 			{
-				dx.Add(minfo.Name, minfo);
-				dy.Add(minfo.Name, pinfo);
+				methlist.Add(minfo.Name, minfo);
+				paramDec.Add(minfo.Name, pinfo);
 			}
 			
 		}
@@ -35,9 +35,9 @@ public class HuntBossLogic : BaseLogicPlay
 	/// </summary>
 	public void HandleServerResponse(ReceivePackage rp) {
 		string name = CommandKey.GetCmdByVal( rp.getCommand());
-		if (!dx.ContainsKey(name)) return;
-		MethodInfo method = (MethodInfo) dx[name];
-		ParameterInfo[] parameter = (ParameterInfo[]) dy[name];
+		if (!methlist.ContainsKey(name)) return;
+		MethodInfo method = (MethodInfo) methlist[name];
+		ParameterInfo[] parameter = (ParameterInfo[]) paramDec[name];
 		object[] para = new object[parameter.Length];
 		
 		for (int i = 0; i < parameter.Length; i++) {
@@ -120,11 +120,11 @@ public class HuntBossLogic : BaseLogicPlay
 	}
 	
 	public void ResSwapDiamond(ReceivePackage rp) {
-		string turnInfoString = rp.getParamByKey("tin");
+		string team = rp.getParamByKey("tin");
 		newDiamondBoardStr = rp.getParamByKey("dl");
 		ParseSwapedPieceInfo(rp.getParamByKey("pp"));
 
-		_controller.HandleSwapDiamond(turnInfoString,newDiamondBoardStr, rp.getParamByKey("al").Split (';'));
+		_controller.HandleSwapDiamond(team,newDiamondBoardStr, rp.getParamByKey("al").Split (';'));
 	}
 	
 	/// <summary>

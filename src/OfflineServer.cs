@@ -60,8 +60,8 @@ public class OfflineServer
     public OfflineServer()
     {
         Type type = this.GetType();
-        System.Reflection.MethodInfo[] ret = type.GetMethods();
-        foreach (System.Reflection.MethodInfo refInfo in ret)
+        System.Reflection.MethodInfo[] methods = type.GetMethods();
+        foreach (System.Reflection.MethodInfo refInfo in methods)
         {
             System.Reflection.ParameterInfo[] pars = refInfo.GetParameters();
             methlist.Add(refInfo.Name, refInfo);
@@ -299,7 +299,7 @@ public class OfflineServer
         rivalsPlayerInfo.DecreaseBlood(damage);
 
         //attach string
-        playerInfoStr.Append(2);
+        playerInfoStr.Append(PieceType.Physic);
         playerInfoStr.Append(',');
 
         playerInfoStr.Append(activePlayerInfo.physic);
@@ -346,7 +346,7 @@ public class OfflineServer
         rivalsPlayerInfo.DecreaseBlood(damage);
         //attach string
 
-        playerInfoStr.Append(4);        //mtk
+        playerInfoStr.Append(PieceType.Magic);        //mtk
         playerInfoStr.Append(',');
 
         playerInfoStr.Append(activePlayerInfo.magic);
@@ -502,8 +502,6 @@ public class OfflineServer
         SendRespone_ChangeTurn();
         if (((PlayerInfoOfflineServer)playerInfos[activePlayer]).isNpc)
         {
-            PlayerInfoOfflineServer activePlayerInfo = (PlayerInfoOfflineServer)playerInfos[activePlayer];
-
             HandleBossAi(4);
         }
     }
@@ -524,16 +522,16 @@ public class OfflineServer
     private void SendRespone_ChangeTurn()
     {
         _canPlay = activeTeam == 1;
-        PlayerInfoOfflineServer apI = (PlayerInfoOfflineServer)playerInfos[activePlayer];
-        PlayerInfoOfflineServer rpI = (PlayerInfoOfflineServer)playerInfos[rivalsPlayer];
+        PlayerInfoOfflineServer activePlayerInfo = (PlayerInfoOfflineServer)playerInfos[activePlayer];
+        PlayerInfoOfflineServer rivalsPlayerInfo = (PlayerInfoOfflineServer)playerInfos[rivalsPlayer];
 
         ReceivePackage receivePackage = new ReceivePackage();
         receivePackage.setCommand("R_CT");
         receivePackage.addParam("at", activeTeam.ToString());
         receivePackage.addParam("aui", activePlayer.ToString());
         receivePackage.addParam("rui", rivalsPlayer.ToString());
-        receivePackage.addParam("auin", apI.PackGamePlay());
-        receivePackage.addParam("ruin", rpI.PackGamePlay());
+        receivePackage.addParam("auin", activePlayerInfo.PackGamePlay());
+        receivePackage.addParam("ruin", rivalsPlayerInfo.PackGamePlay());
         
         ExtensionResponse(receivePackage);
     }
@@ -1077,8 +1075,8 @@ public class OfflineServer
         _choosedBossIndex.ResetIndex();
 
         PlayerInfoOfflineServer bossPlayerInfo = (PlayerInfoOfflineServer)playerInfos[activePlayer];
-        int thirdAIDiamondPriority = bossPlayerInfo.activeMonster.GetMagic() > bossPlayerInfo.activeMonster.GetPhysic() ? 2 : 1;
-        int thirdAIAmorPriority = bossPlayerInfo.GetAmorPriority();
+        int fourthAIDiamondPriority = bossPlayerInfo.activeMonster.GetMagic() > bossPlayerInfo.activeMonster.GetPhysic() ? 2 : 1;
+        int fourthAIAmorPriority = bossPlayerInfo.GetAmorPriority();
 
         for (int i = 0; i < swapArr.Count; i++)
         {
@@ -1097,7 +1095,7 @@ public class OfflineServer
             {
                 checkAndRemoveMatch();
             }
-            if (HasBigerAmount(tempBossIndex,_choosedBossIndex, thirdAIDiamondPriority, thirdAIAmorPriority))
+            if (HasBigerAmount(tempBossIndex,_choosedBossIndex, fourthAIDiamondPriority, fourthAIAmorPriority))
             {
                 returnIndex = i;
                 _choosedBossIndex.SetIndex(tempBossIndex);
@@ -1151,8 +1149,7 @@ public class OfflineServer
         {
             for (int col = 0; col < COLS; col++)
             {
-                Piece Piece = new Piece(0,col, row);
-                grid[row][col] = Piece;
+                grid[row][col] = new Piece(0,col, row);
             }
         }
     }
@@ -1166,8 +1163,8 @@ public class OfflineServer
     public void SetupDiamondBoard()
     {
         COLS = ROWS = 7;
-        Encryptor ecryptor2 = new Encryptor();
-        diamonds = ecryptor2.Decrypt(diamonds, MyInfo.privateKey);
+        Encryptor encryptor = new Encryptor();
+        diamonds = encryptor.Decrypt(diamonds, MyInfo.privateKey);
         gridPiece = new Piece[ROWS][];
         saveGrid = new Piece[ROWS][];
         for (int i = 0; i < ROWS; i++)
@@ -1305,15 +1302,15 @@ public class OfflineServer
 
         for (int i = 1; col+i<COLS; i++)
         {
-            var f = gridPiece[row][col];
+            var startGem = gridPiece[row][col];
 
-            if (f != null)
+            if (startGem != null)
             {
                 if (gridPiece[row][col + i] == null)
                 {
                     break;
                 }
-                else if (f.type == gridPiece[row][col + i].type)
+                else if (startGem.type == gridPiece[row][col + i].type)
                 {
                     tempMatchArray.Add(gridPiece[row][col + i]);
                 }
@@ -1340,15 +1337,15 @@ public class OfflineServer
 
         for (int i = 1; row+i<ROWS; i++)
         {
-            var f = gridPiece[row][col];
+            var startGem = gridPiece[row][col];
 
-            if (f != null)
+            if (startGem != null)
             {
                 if (gridPiece[row+i][col] == null)
                 {
                     break;
                 }
-                else if (f.type == gridPiece[row+i][col].type)
+                else if (startGem.type == gridPiece[row+i][col].type)
                 {
                     tempMatchArray.Add(gridPiece[row + i][col]);
                 }
@@ -1414,27 +1411,27 @@ public class OfflineServer
     {
         switch (diamondType)
         {
-            case 6:
+            case PieceType.MagicAmor:
                 pi.magicAmor++;
                 break;
 
-            case 5:
+            case PieceType.PhysicAmor:
                 pi.physicAmor++;
                 break;
 
-            case 1:
+            case PieceType.Blood:
                 pi.blood++;
                 break;
 
-            case 2:
+            case PieceType.Physic:
                 pi.attack++;
                 break;
 
-            case 3:
+            case PieceType.Angry:
                 pi.angry++;
                 break;
 
-            case 4:
+            case PieceType.Magic:
                 pi.magic++;
                 break;
         }

@@ -24,7 +24,7 @@ public class PlayerInfoOfflineServer
 	/// </summary>
 	public PlayerInfoOfflineServer (int te)
 	{
-		sfsUserId = Convert.ToInt32 (MyInfo.sfsUserId);
+		sfsUserId = MyInfo.sfsUserId;
 		team = te;
 		isDead = false;
 		isNpc = false;
