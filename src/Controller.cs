@@ -102,7 +102,7 @@ public class Controller : MonoBehaviour
     public void ResConquerSuccess(GamePackage gp)
     {
         int gold = 0;
-        int contributed = 0;
+        int stone = 0;
         int exp = 0;
         int monsterId = -1;
 
@@ -120,8 +120,8 @@ public class Controller : MonoBehaviour
         }
         if (gp.getParam().ContainsKey("st"))
         {
-            contributed = gp.getParam().GetInt("st");
-            MyInfo.ReceiveStone(contributed);
+            stone = gp.getParam().GetInt("st");
+            MyInfo.ReceiveStone(stone);
         }
 
         if (gp.getParam().ContainsKey("exp"))
@@ -135,7 +135,7 @@ public class Controller : MonoBehaviour
             MyInfo.currentNode = gp.getParam().GetInt("nid");
         }
 
-        ShowResult(gold, contributed, exp, monsterId);
+        ShowResult(gold, stone, exp, monsterId);
     }
 
     #endregion
@@ -147,9 +147,9 @@ public class Controller : MonoBehaviour
         diamondController.CreateDiamonds(diamondList, piecePrefab);
     }
 
-    public void HandleSwapDiamond(string team, string newDiamondBoardStr, string[] p)
+    public void HandleSwapDiamond(string team, string newDiamondBoardStr, string[] actionList)
     {
-        diamondController.HandleSwapDiamond(p, newDiamondBoardStr);
+        diamondController.HandleSwapDiamond(actionList, newDiamondBoardStr);
     }
 
     #endregion

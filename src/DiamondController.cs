@@ -351,15 +351,15 @@ public class DiamondController : BaseDiamondController
         _invalidGem1 = activeGem1;
         _invalidGem2 = activeGem2;
 
-        Vector3 tmp = activeGem1.gameObject.transform.localPosition;
-        Vector3 tmp2 = activeGem2.gameObject.transform.localPosition;
+        Vector3 pos1 = activeGem1.gameObject.transform.localPosition;
+        Vector3 pos2 = activeGem2.gameObject.transform.localPosition;
 
-        TweenPosition tweenPosition = TweenPosition.Begin(activeGem1.gameObject, 0.2f, tmp2);
+        TweenPosition tweenPosition = TweenPosition.Begin(activeGem1.gameObject, 0.2f, pos2);
         tweenPosition.eventReceiver = this.gameObject;
         tweenPosition.method = UITweener.Method.EaseOut;
         tweenPosition.callWhenFinished = "OnFinishSwapInvalidDiamond";
 
-        TweenPosition tweenPosition2 = TweenPosition.Begin(activeGem2.gameObject, 0.2f, tmp);
+        TweenPosition tweenPosition2 = TweenPosition.Begin(activeGem2.gameObject, 0.2f, pos1);
         tweenPosition2.eventReceiver = this.gameObject;
         tweenPosition2.method = UITweener.Method.EaseOut;
         tweenPosition2.callWhenFinished = "OnFinishSwapInvalidDiamond";
@@ -403,29 +403,29 @@ public class DiamondController : BaseDiamondController
                 float pieTime = 0.13f;
                 if (pieceController != null)
                 {
-                    Vector3 tmp = pieceController.gameObject.transform.localPosition;
-                    if (tmp.y < pieceController.row * -yOffset - 25)
+                    Vector3 curPos = pieceController.gameObject.transform.localPosition;
+                    if (curPos.y < pieceController.row * -yOffset - 25)
                     {
-                        endPosition = new Vector3(tmp.x, pieceController.row * -yOffset - 25, tmp.z);
-                        moveRange = MathCustom.Abs(tmp.y - endPosition.y);
+                        endPosition = new Vector3(curPos.x, pieceController.row * -yOffset - 25, curPos.z);
+                        moveRange = MathCustom.Abs(curPos.y - endPosition.y);
                         flagMove = true;
                     }
-                    else if (tmp.y > pieceController.row * -yOffset - 25)
+                    else if (curPos.y > pieceController.row * -yOffset - 25)
                     {
-                        endPosition = new Vector3(tmp.x, pieceController.row * -yOffset - 25, tmp.z);
-                        moveRange = MathCustom.Abs(tmp.y - endPosition.y);
+                        endPosition = new Vector3(curPos.x, pieceController.row * -yOffset - 25, curPos.z);
+                        moveRange = MathCustom.Abs(curPos.y - endPosition.y);
                         flagMove = true;
                     }
-                    else if (tmp.x < xOffset * pieceController.col + 25)
+                    else if (curPos.x < xOffset * pieceController.col + 25)
                     {
-                        endPosition = new Vector3(xOffset * pieceController.col + 25, tmp.y, tmp.z);
-                        moveRange = MathCustom.Abs(tmp.x - endPosition.x);
+                        endPosition = new Vector3(xOffset * pieceController.col + 25, curPos.y, curPos.z);
+                        moveRange = MathCustom.Abs(curPos.x - endPosition.x);
                         flagMove = true;
                     }
-                    else if (tmp.x > xOffset * pieceController.col + 25)
+                    else if (curPos.x > xOffset * pieceController.col + 25)
                     {
-                        endPosition = new Vector3(xOffset * pieceController.col + 25, tmp.y, tmp.z);
-                        moveRange = MathCustom.Abs(tmp.x - endPosition.x);
+                        endPosition = new Vector3(xOffset * pieceController.col + 25, curPos.y, curPos.z);
+                        moveRange = MathCustom.Abs(curPos.x - endPosition.x);
                         flagMove = true;
                     }
 
@@ -581,9 +581,9 @@ public class DiamondController : BaseDiamondController
         }
     }
 
-    private void ShowMask(bool p)
+    private void ShowMask(bool isShow)
     {
-        if (p)
+        if (isShow)
         {
             Mask.SetActive(true);
             TweenAlpha t = TweenAlpha.Begin(Mask, 0.5f, 0.7f);
@@ -657,11 +657,11 @@ public class DiamondController : BaseDiamondController
         // last hit.
         if (HeroController.onActiveKeyframe == null)
         {
-            HeroController.onActiveKeyframe += new HeroController.OnActiveKeyframe(OnActiveKeyFrame);
+            HeroController.onActiveKeyframe += OnActiveKeyFrame;
         }
         if (HeroController.onAnimationCompleted == null)
         {
-            HeroController.onAnimationCompleted += new HeroController.OnAnimationCompleted(OnAnimationCompleted);
+            HeroController.onAnimationCompleted += OnAnimationCompleted;
         }
         enemyHero.SetDepth(2);
         activeHero.SetDepth(3);
@@ -669,7 +669,7 @@ public class DiamondController : BaseDiamondController
         {
             // A shielded target first plays its armour effect, and the strike is delayed 1s so the
             // two do not overlap.
-            case 2: // sword
+            case PieceType.Physic: // sword
                 if (enemyInfoPanel.physicShield > 0)
                 {
                     enemyInfoPanel.ShowAmorEffect(false);
@@ -681,7 +681,7 @@ public class DiamondController : BaseDiamondController
                     activeHero.ShowBeat(false);
                 }
                 break;
-            case 4: // wand
+            case PieceType.Magic: // wand
                 if (enemyInfoPanel.magicShield > 0)
                 {
                     enemyInfoPanel.ShowAmorEffect(true);
@@ -722,14 +722,14 @@ public class DiamondController : BaseDiamondController
             PlayerInfoController enemyInfoPanel = !_isleft ? leftPlayer : rightPlayer;
             switch (status)
             {
-                case 2:
+                case HeroController.Physic:
                     enemyInfoPanel.ResetPhysicShield();
                     break;
-                case 3:
+                case HeroController.Magic:
                     enemyInfoPanel.ResetMagicShield();
                     break;
             }
-            HeroController.onActiveKeyframe -= new HeroController.OnActiveKeyframe(OnActiveKeyFrame);
+            HeroController.onActiveKeyframe -= OnActiveKeyFrame;
             enemyInfoPanel.UpdateLastBlood(_curActivePiece.currentBlood);
             if (_curActivePiece.isFullAngry)
             {
@@ -753,12 +753,12 @@ public class DiamondController : BaseDiamondController
         if (turn > 0 && _actionList != null && _actionList.Length > turn)
         {
             string actions = _actionList[turn];
-            string[] self = actions.Split(',');
+            string[] removals = actions.Split(',');
 
             _comboCount += 1;
             ShowCombo(_comboCount);
 
-            RemoveDiamonds(self);
+            RemoveDiamonds(removals);
         }
     }
 
@@ -774,13 +774,13 @@ public class DiamondController : BaseDiamondController
             string[] diamondProperty = diamondArr[i].Split('#');
             int row = Convert.ToInt32(diamondProperty[0]);
             int col = Convert.ToInt32(diamondProperty[1]);
-            int property = Convert.ToInt32(diamondProperty[2]);
+            int type = Convert.ToInt32(diamondProperty[2]);
 
             PieceController pieceController = gridPiece[row, col];
             if (pieceController != null)
             {
                 PlayerInfoController playerController = _isleft ? leftPlayer : rightPlayer;
-                pieceController.HideAnimation(playerController, property, diamondProperty, i.Equals(1));
+                pieceController.HideAnimation(playerController, type, diamondProperty, i.Equals(1));
             }
         }
     }
@@ -799,8 +799,8 @@ public class DiamondController : BaseDiamondController
         if (_pieceCompletedHideNo == _totalRemovedPiece && _actionList.Length > turn + 1)
         {
             string actions = _actionList[turn + 1];
-            string[] self = actions.Split(',');
-            AddNewDiamonds(self);
+            string[] refills = actions.Split(',');
+            AddNewDiamonds(refills);
             turn = turn + 2;
             if (_actionList.Length > turn)
             {
@@ -826,16 +826,16 @@ public class DiamondController : BaseDiamondController
         int value = Convert.ToInt32(diamondProperty[3]);
         switch (codeType)
         {
-            case 5: // physic shield
+            case PieceType.PhysicAmor: // physic shield
                 playerController.UpdatePhysicShield(value);
                 break;
-            case 6: // magic shield
+            case PieceType.MagicAmor: // magic shield
                 playerController.UpdateMagicShield(value);
                 break;
-            case 1: // health
+            case PieceType.Blood: // health
                 playerController.UpdateBlood(value);
                 break;
-            case 3: // angry
+            case PieceType.Angry: // angry
                 playerController.UpdateAngry(value);
                 break;
         }
@@ -947,16 +947,16 @@ public class DiamondController : BaseDiamondController
 
     public void SwapDiamonds()
     {
-        string finalActions = _actionList[0];
-        string[] arr = finalActions.Split(',');
+        string swapEntry = _actionList[0];
+        string[] swapParts = swapEntry.Split(',');
         // At least the header plus two cell coordinates are needed. Otherwise nothing is swapped
         // and the replay does not start.
-        if (arr.Length > 2)
+        if (swapParts.Length > 2)
         {
-            string[] loc1 = arr[1].Split('#');
+            string[] loc1 = swapParts[1].Split('#');
             PieceController gem1 = gridPiece[Convert.ToInt32(loc1[0]), Convert.ToInt32(loc1[1])];
 
-            string[] loc2 = arr[2].Split('#');
+            string[] loc2 = swapParts[2].Split('#');
             PieceController gem2 = gridPiece[Convert.ToInt32(loc2[0]), Convert.ToInt32(loc2[1])];
 
             SwapPiece(gem1, gem2);
@@ -997,14 +997,14 @@ public class DiamondController : BaseDiamondController
 
     public void SetPlayerInfo(PlayerInfo player)
     {
-        bool isL = player.userid.Equals(MyInfo.sfsUserId);
-        PlayerInfoController playerController = isL ? leftPlayer : rightPlayer;
+        bool isLeft = player.userid.Equals(MyInfo.sfsUserId);
+        PlayerInfoController playerController = isLeft ? leftPlayer : rightPlayer;
         playerController.SetInfo(player);
     }
 
-    public void ShowCombo(int t)
+    public void ShowCombo(int comboCount)
     {
-        Combo.text = "Combo " + t;
+        Combo.text = "Combo " + comboCount;
         Combo.gameObject.SetActive(true);
         ZoomEffect(Combo.gameObject, 1);
     }
@@ -1049,11 +1049,11 @@ public class DiamondController : BaseDiamondController
     {
         if (HeroController.onActiveKeyframe != null)
         {
-            HeroController.onActiveKeyframe -= new HeroController.OnActiveKeyframe(OnActiveKeyFrame);
+            HeroController.onActiveKeyframe -= OnActiveKeyFrame;
         }
         if (HeroController.onAnimationCompleted != null)
         {
-            HeroController.onAnimationCompleted -= new HeroController.OnAnimationCompleted(OnAnimationCompleted);
+            HeroController.onAnimationCompleted -= OnAnimationCompleted;
         }
     }
 }

@@ -10,7 +10,7 @@ using GAFInternal.Core;
 /// </summary>
 public class HeroController : MonoBehaviour
 {
-		public delegate void OnActiveKeyframe (int id, int percent, bool isLastHit); 
+		public delegate void OnActiveKeyframe (int status, int percent, bool isLastHit); 
 		public delegate void OnAnimationCompleted (int id, System.Collections.Generic.List<ActivePieceInfo> list);
 		
 		public  const int Normal = 1;
@@ -321,9 +321,9 @@ public class HeroController : MonoBehaviour
 				blood.text = string.Empty;
 		}
 	
-		public void SetDepth (int p)
+		public void SetDepth (int depth)
 		{
-		hero.settings.spriteLayerValue = p;
+		hero.settings.spriteLayerValue = depth;
 				hero.reload ();
 		}
 

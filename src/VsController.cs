@@ -50,17 +50,17 @@ public class VsController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The boss info ("pis") goes on the left and the player's own info ("bif") on the right, so
-	/// the left/right order passed to LoadHuntBoss is boss first.
+	/// The player's own info ("pis") goes on the left and the boss info ("bif") on the right, so
+	/// the left/right order passed to LoadHuntBoss is player first.
 	/// </summary>
 	public void ResSendGameInfo(ReceivePackage rp) {
-		string myInfoString = rp.getParamByKey("bif");
-		string bossInfoString = rp.getParamByKey("pis");
+		string bossInfoString = rp.getParamByKey("bif");
+		string myInfoString = rp.getParamByKey("pis");
 		leftPlayer = new PlayerInfo ();
-		leftPlayer.SetInfo (bossInfoString.Split (','));
+		leftPlayer.SetInfo (myInfoString.Split (','));
 
 		rightPlayer = new PlayerInfo ();
-		rightPlayer.SetInfo (myInfoString.Split(','));
+		rightPlayer.SetInfo (bossInfoString.Split(','));
 		
 		leftUname.text = leftPlayer.username;
 		rightUname.text = rightPlayer.username;
@@ -118,8 +118,8 @@ public class VsController : MonoBehaviour {
 		StartCoroutine (DelayStartArenaMatch (1.0f));
 	}
 
-	IEnumerator DelayStartArenaMatch(float p) {
-		yield return new WaitForSeconds (p);
+	IEnumerator DelayStartArenaMatch(float time) {
+		yield return new WaitForSeconds (time);
 		GameController.api.LoadArenaMatch (arenaMatchData);
 	}
 
@@ -127,8 +127,8 @@ public class VsController : MonoBehaviour {
 		StartCoroutine (DelayStartGame (1.0f));
 	}
 
-	IEnumerator DelayStartGame (float p) {
-		yield return new WaitForSeconds (p);
+	IEnumerator DelayStartGame (float time) {
+		yield return new WaitForSeconds (time);
 		GameController.api.LoadHuntBoss (nodeId, leftPlayer, rightPlayer);
 	}
 	

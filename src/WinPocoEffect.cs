@@ -27,8 +27,8 @@ public class WinPocoEffect : MonoBehaviour
         winEffect.removeAllTriggers();
         winEffect.gotoAndPlay(1);
         // Frame 11 starts loading the monster; the frame before the last one shows its info.
-        winEffect.addTrigger(new Action<GAFInternal.Core.GAFBaseClip>(onShowMonster), 11);
-        winEffect.addTrigger(new Action<GAFInternal.Core.GAFBaseClip>(onEndWinEffect), winEffect.currentSequence.endFrame - 1);
+        winEffect.addTrigger(onShowMonster, 11);
+        winEffect.addTrigger(onEndWinEffect, winEffect.currentSequence.endFrame - 1);
     }
 
     private void onShowMonster(GAFInternal.Core.GAFBaseClip obj)
@@ -44,13 +44,13 @@ public class WinPocoEffect : MonoBehaviour
         TweenAlpha.Begin(pocoInfo.gameObject, 1f,1f);
     }
 
-    private IEnumerator LoadMonster(GameObject monsterContainer, String nodeId)
+    private IEnumerator LoadMonster(GameObject monsterContainer, String monsterId)
     {
         GameObject gameObj = NGUITools.AddChild(monsterContainer);
         LoadGafFromBundle gafbundle = gameObj.AddComponent<LoadGafFromBundle>();
         // The bundle url is the bundle path, the monster id and the platform suffix.
-        gafbundle.url = GameConfig.api.assetBundlePath + nodeId + GameController.api.assetbundlePrefix;
-        gafbundle.assetName = nodeId.ToString();
+        gafbundle.url = GameConfig.api.assetBundlePath + monsterId + GameController.api.assetbundlePrefix;
+        gafbundle.assetName = monsterId;
         yield return StartCoroutine(gafbundle.Load(18, "normal"));
     }
 
