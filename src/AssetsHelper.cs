@@ -64,13 +64,13 @@ public class AssetsHelper : MonoBehaviour
 	}
 
 
-	IEnumerator CheckInternetConnection(int p)
+	IEnumerator CheckInternetConnection(int delay)
 	{
-		yield return new WaitForSeconds(p);
-		StartCoroutine(CallTestInternet(p));
+		yield return new WaitForSeconds(delay);
+		StartCoroutine(CallTestInternet(delay));
 	}
 
-	IEnumerator CallTestInternet(int p)
+	IEnumerator CallTestInternet(int delay)
 	{
 		WWW www = new WWW("http://google.com");
 		yield return www;
@@ -168,10 +168,10 @@ public class AssetsHelper : MonoBehaviour
 
 
 	private List<AssetInfo> _localAsset = new List<AssetInfo>();
-	private void ParseAssetList(string p, bool isLocal)
+	private void ParseAssetList(string json, bool isLocal)
 	{
 		System.Object obj = String.Empty;
-		Dictionary<string, System.Object> dict = Json.Deserialize(p) as Dictionary<string, System.Object>;
+		Dictionary<string, System.Object> dict = Json.Deserialize(json) as Dictionary<string, System.Object>;
 
 		if (isLocal)
 		{
@@ -207,8 +207,7 @@ public class AssetsHelper : MonoBehaviour
 					if(!isLocal && !localAssetData.ContainsKey(_subData.Key))
 						localAssetData[_subData.Key] = new List<System.Object>();
 
-					var parentkey = masterkey;
-					InitAssetList(_data,parentkey, _subData.Key,isLocal);
+					InitAssetList(_data,masterkey, _subData.Key,isLocal);
 				}
 			}
 		}
@@ -363,19 +362,19 @@ public class AssetsHelper : MonoBehaviour
 
 	}
 
-	IEnumerator CheckingNetworkDuringDownload(int p)
+	IEnumerator CheckingNetworkDuringDownload(int delay)
 	{
-		yield return new WaitForSeconds(p);
-		StartCoroutine(CheckNetWorkDownload(p));
+		yield return new WaitForSeconds(delay);
+		StartCoroutine(CheckNetWorkDownload(delay));
 	}
 
-	IEnumerator CheckNetWorkDownload(int p)
+	IEnumerator CheckNetWorkDownload(int delay)
 	{
 		_www = new WWW("http://google.com");
 		yield return _www;
 		if(_www.error == null && _www.isDone)
 		{
-			StartCoroutine(CheckingNetworkDuringDownload(p));
+			StartCoroutine(CheckingNetworkDuringDownload(delay));
 		}
 		else
 		{

@@ -22,9 +22,9 @@ public class CardItem : MonoBehaviour
             level.text = lv.ToString();
     }
 
-    public void Show(bool p)
+    public void Show(bool isShow)
     {
-        this.gameObject.SetActive(p);
+        this.gameObject.SetActive(isShow);
     }
 
     void OnClick()

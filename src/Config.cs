@@ -3,7 +3,7 @@ using System;
 namespace Assets.Scripts.Constant{
 	/// <summary>
 	/// Battle numbers for the boss hunt. Stats scale by level the way UserMonster.GetValueWithLevel
-	/// does: the base is compounded once per level (num += num^upPoint), the base is added once
+	/// does: the base is compounded once per level (value += value^upPoint), the base is added once
 	/// more, and the sum is multiplied by the number of gems.
 	/// </summary>
 	public class Config
@@ -22,16 +22,16 @@ namespace Assets.Scripts.Constant{
 		/// </summary>
 		public static int GetValueWithLevel (bool isRandom, int diaCount, int level, int baseValue, bool isNpcOrBoss)
 		{
-			double num = baseValue;
+			double value = baseValue;
 			for (int i = 0; i < level; i++) {
-				num += Math.Pow (num, GameConstants.DiamondPowIndex);
+				value += Math.Pow (value, GameConstants.DiamondPowIndex);
 			}
-			num += baseValue;
-			num *= diaCount;
+			value += baseValue;
+			value *= diaCount;
 			if (isRandom) {
-				num += UnityEngine.Random.Range (90, 110);
+				value += UnityEngine.Random.Range (90, 110);
 			}
-			return (int)num;
+			return (int)value;
 		}
 
 		/// <summary>
@@ -40,11 +40,11 @@ namespace Assets.Scripts.Constant{
 		/// </summary>
 		public static int GetRealBlood (int level, int baseBlood, double bloodUp)
 		{
-			double num = baseBlood;
+			double blood = baseBlood;
 			for (int i = 0; i < level; i++) {
-				num += Math.Pow (num, bloodUp);
+				blood += Math.Pow (blood, bloodUp);
 			}
-			return (int)num;
+			return (int)blood;
 		}
 
 		/// <summary>

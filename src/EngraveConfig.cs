@@ -10,9 +10,9 @@ public class EngraveConfig {
 	
 	public void SetData(System.Collections.IDictionary data) {
 		config = new Hashtable();
-		foreach(System.Collections.DictionaryEntry tmp in data) {
+		foreach(System.Collections.DictionaryEntry entry in data) {
 			// Keys become ints so Get can look up by level; Get returns null for an unknown level.
-			config.Add(System.Convert.ToInt32(tmp.Key), tmp.Value as System.Collections.IDictionary);
+			config.Add(System.Convert.ToInt32(entry.Key), entry.Value as System.Collections.IDictionary);
 		}
 	}
 

@@ -141,7 +141,7 @@ public class GameController : MonoBehaviour
                 LoadVs();
                 break;
         }
-        NGUITools.Broadcast("HandleExtension", (object)receivepackage);
+        NGUITools.Broadcast("HandleExtension", receivepackage);
     }
 
     void LoadVs()
@@ -257,8 +257,8 @@ public class GameController : MonoBehaviour
             worldmapController.Show(false);
         }
         // Creates a new waiting screen on every call and replaces the stored reference.
-        GameObject poolObj = Resources.Load("Prefabs/Waiting/WaitingGame", typeof(GameObject)) as GameObject;
-        waitingGame = NGUITools.AddChild(container, poolObj).GetComponent<WaitingGame>();
+        GameObject waitingObj = Resources.Load("Prefabs/Waiting/WaitingGame", typeof(GameObject)) as GameObject;
+        waitingGame = NGUITools.AddChild(container, waitingObj).GetComponent<WaitingGame>();
         waitingGame.Setdata(node);
     }
 
@@ -323,8 +323,8 @@ public class GameController : MonoBehaviour
 
     public void ShowStarter()
     {
-        GameObject topObj = Resources.Load("Prefabs/Starter/StarterPackage", typeof(GameObject)) as GameObject;
-        NGUITools.AddChild(container, topObj);
+        GameObject starterObj = Resources.Load("Prefabs/Starter/StarterPackage", typeof(GameObject)) as GameObject;
+        NGUITools.AddChild(container, starterObj);
     }
 
     public void ShowFreeGold()
@@ -465,7 +465,7 @@ public class GameController : MonoBehaviour
 		SFSObject resObj = (SFSObject) evt.Params["params"];
         GamePackage packageRequest = new GamePackage(cmd,resObj);
         UnityEngine.Debug.Log("OnExtensionResponse " + packageRequest.getCommand());
-		NGUITools.Broadcast("OnExtensionResponse", (object)packageRequest);
+		NGUITools.Broadcast("OnExtensionResponse", packageRequest);
     }
 
     void onConnectionLost(BaseEvent evt)

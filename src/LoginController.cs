@@ -110,8 +110,7 @@ public class LoginController : MonoBehaviour
 		/// </summary>
 		void CheckUserHandle (ServiceUtil checkUserData)
 		{
-				bool exits = checkUserData.data ["exist"].ToString ().Equals ("1");
-				if (exits) {
+				if (checkUserData.data ["exist"].ToString ().Equals ("1")) {
 						GetAccessToken (_authProvider, deviceId);
 				} else {
 						ShowInputUserName ();
@@ -178,9 +177,9 @@ public class LoginController : MonoBehaviour
 				}
 		}
 	
-		IEnumerator FinishLogin (float p)
+		IEnumerator FinishLogin (float delay)
 		{
-				yield return new WaitForSeconds (p);
+				yield return new WaitForSeconds (delay);
 				Destroy ();
 		}
 		

@@ -168,34 +168,28 @@ public class Monster
 		/// </summary>
 		public float GetBloodPoint (bool isBoss,int level=1)
 		{
-				int relBlood = Config.GetValueWithLevel (false, 1, level, blood, isBoss);
-			
-				return relBlood;
+				return Config.GetValueWithLevel (false, 1, level, blood, isBoss);
 		}
 
 		public double GetPhysicPoint (bool isBoss,int level=1)
 		{
 
-			int relPhysic = Config.GetValueWithLevel (false, 1, level, physic, isBoss);
-				return relPhysic;
+			return Config.GetValueWithLevel (false, 1, level, physic, isBoss);
 		}
 
 		public double GetMagicPoint (bool isBoss,int level=1)
 		{
-				int relMagic = Config.GetValueWithLevel (false, 1, level, magic, isBoss);
-				return relMagic;
+				return Config.GetValueWithLevel (false, 1, level, magic, isBoss);
 		}
 
 		public float GetPhysicAmorPoint (bool isBoss,int level=1)
 		{
-				int relPhysicAmor = Config.GetValueWithLevel (false, 1, level, physicAmor, isBoss);
-				return relPhysicAmor;
+				return Config.GetValueWithLevel (false, 1, level, physicAmor, isBoss);
 		}
 
 		public float GetMagicAmorPoint (bool isBoss,int level=1)
 		{
-				int relMagicAmor = Config.GetValueWithLevel (false, 1, level, magicAmor, isBoss);
-				return relMagicAmor;
+				return Config.GetValueWithLevel (false, 1, level, magicAmor, isBoss);
 		}
 
 }

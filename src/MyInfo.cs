@@ -244,9 +244,9 @@ public class MyInfo
 						IDictionary giftItem = gifts [i] as IDictionary;
 						if (giftItem != null) {
 								int type = Convert.ToInt32 (giftItem ["gt"]);
-								string giftType = giftItem.Contains ("gi") ? giftItem ["gi"].ToString () : string.Empty;
+								string itemId = giftItem.Contains ("gi") ? giftItem ["gi"].ToString () : string.Empty;
 								int qty = giftItem.Contains ("cq") ? Convert.ToInt32 (giftItem ["cq"]) : 0;
-								UpdateReceive (type, giftType, qty);
+								UpdateReceive (type, itemId, qty);
 						}
 				}
 		}

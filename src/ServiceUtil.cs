@@ -66,15 +66,15 @@ public class ServiceUtil
 		
 	}
 	
-	public ServiceUtil(string p)
+	public ServiceUtil(string json)
 	{
-		Dictionary<string, object> responseData = MiniJSON.Json.Deserialize(p) as Dictionary<string,object>;
+		Dictionary<string, object> responseData = MiniJSON.Json.Deserialize(json) as Dictionary<string,object>;
 		result = Convert.ToInt16(responseData["result"]);
 		data = responseData["data"] as IDictionary;
 		if(responseData.ContainsKey("msg"))
 			msg = responseData["msg"].ToString();
 		else
 			msg = string.Empty;	
-		text = p;
+		text = json;
 	}
 }

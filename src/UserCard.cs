@@ -21,8 +21,7 @@ public class UserCard  {
 	{
 		System.Collections.Generic.List<UserCard> userList = new System.Collections.Generic.List<UserCard>();
 		for (int i = 0; i < data.Count; i++) {
-			UserCard c = new UserCard (data [i] as System.Collections.IDictionary);
-			userList.Add (c);
+			userList.Add (new UserCard (data [i] as System.Collections.IDictionary));
 			
 		}
 		return userList;

@@ -30,8 +30,7 @@ public class UserItem {
 	{
 		System.Collections.Generic.List<UserItem> userList = new System.Collections.Generic.List<UserItem>();
 		for (int i = 0; i < data.Count; i++) {
-			UserItem c = new UserItem (data [i] as System.Collections.IDictionary);
-			userList.Add (c);
+			userList.Add (new UserItem (data [i] as System.Collections.IDictionary));
 			
 		}
 		return userList;

@@ -41,36 +41,35 @@ public class UserMonster
 	{
 		List<UserMonster> userList = new List<UserMonster> ();
 		for (int i = 0; i < data.Count; i++) {
-			UserMonster c = new UserMonster (data [i] as System.Collections.IDictionary);
-			userList.Add (c);
+			userList.Add (new UserMonster (data [i] as System.Collections.IDictionary));
 		}
 		return userList;
 	}
 	
 	/// <summary>
-	/// Compounds num += num^upPoint once per level, then adds base plus bonus, multiplies by gem
+	/// Compounds value += value^upPoint once per level, then adds base plus bonus, multiplies by gem
 	/// count and adds random 90..109. Example: base 10, level 1, upPoint 0.5, plus 0, 2 gems gives
 	/// (13.16+10)*2 = 46.3, plus the random part.
 	/// </summary>
 	public static int GetValueWithLevel (int diaCount, UserMonster userMonster, int basevalue, int plusvalue, double upPoint)
 	{
 		
-		double num = basevalue;
+		double value = basevalue;
 		for (int i = 0; i < userMonster.level; i++) {
-			num += Math.Pow (num, upPoint);
+			value += Math.Pow (value, upPoint);
 		}
-		num += (basevalue + plusvalue);
-		num *= diaCount;
-		num += UnityEngine.Random.Range (90, 110);
-		return (int)num;
+		value += (basevalue + plusvalue);
+		value *= diaCount;
+		value += UnityEngine.Random.Range (90, 110);
+		return (int)value;
 	}
 	
 	/// <summary>
 	/// Anything other than a dictionary clears the items.
 	/// </summary>
-	public void UpdateItems(System.Object p){
-		if(p is Dictionary<string,object>){
-			items = p as Dictionary<string,object>;
+	public void UpdateItems(System.Object newItems){
+		if(newItems is Dictionary<string,object>){
+			items = newItems as Dictionary<string,object>;
 		}else{
 			items.Clear();
 		}
