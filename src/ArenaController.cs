@@ -32,10 +32,10 @@ public class ArenaController : MonoBehaviour {
 		Type type = this.GetType();
 		MethodInfo[] methods = type.GetMethods();		
 		for(int i = 0;i<methods.Length;i++){
-			ParameterInfo[] mp = methods[i].GetParameters();	
+			ParameterInfo[] parameters = methods[i].GetParameters();	
 			if(!this.methlist.Contains(methods[i].Name)){
 				this.methlist.Add(methods[i].Name, methods[i]);								
-				this.paramDec.Add(methods[i].Name, mp);
+				this.paramDec.Add(methods[i].Name, parameters);
 			}
 		}
 		myElo.text = MyInfo.elo.ToString ();
@@ -143,9 +143,9 @@ public class ArenaController : MonoBehaviour {
 		int competitorMonsterId = gp.getParam ().GetInt ("mi");  
 		int competitorLevel = gp.getParam ().GetInt("ml");
 		// Shown as the competitor's elo.
-		int monsterElo = gp.getParam ().GetInt ("elo");
+		int rivalElo = gp.getParam ().GetInt ("elo");
 		competitorElo.transform.parent.gameObject.SetActive (true);
-		competitorElo.text = monsterElo.ToString ();
+		competitorElo.text = rivalElo.ToString ();
 		competitorAvatar.url = GameConfig.api.avatarPath + avatarId + ".png";			
 		ShowMonsterCompetitor (competitorMonsterId.ToString (),competitorLevel);
 		StartCoroutine (CountDownStartGame (gp));	

@@ -43,8 +43,8 @@ public class AvatarOption : MonoBehaviour
     {
         // The active avatar is sent to the server and the highlight is updated at once, without
         // waiting for a reply.
-        Dictionary<string, object> dico = new Dictionary<string, object>() { { "avatar_id", id } };
-        GameService.api.SendRequest("main/active_avatar", dico);
+        Dictionary<string, object> data = new Dictionary<string, object>() { { "avatar_id", id } };
+        GameService.api.SendRequest("main/active_avatar", data);
         foreach (AvatarSlot slot in slots)
         {
             if (slot.id == id)

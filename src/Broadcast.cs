@@ -21,10 +21,10 @@ public class Broadcast : MonoBehaviour {
 
     public void onAdminMessage(BaseEvent evt)
     {
-        GameObject[] _scene = GameObject.FindGameObjectsWithTag("GameController");
+        GameObject[] gameControllers = GameObject.FindGameObjectsWithTag("GameController");
         // The message is shown only when no object tagged GameController exists, so it is skipped
         // while a game scene is active.
-        if (_scene.Length == 0)
+        if (gameControllers.Length == 0)
         {
             container.SetActive(true);
             string msg = evt.Params["message"].ToString();

@@ -123,21 +123,20 @@ public class CheckIn:MonoBehaviour {
 	/// </summary>
 	void ShowEventLogin(ServiceUtil service){
 
-		System.Collections.IDictionary gift = service.data;
+		System.Collections.IDictionary data = service.data;
 
-		int curDay = Convert.ToInt32(gift["cur_day"]);
+		int curDay = Convert.ToInt32(data["cur_day"]);
 		// Only the string "1" counts as checked today.
-		isChecked = gift["is_checked_today"].ToString().Equals("1");
+		isChecked = data["is_checked_today"].ToString().Equals("1");
 
-		int days = Convert.ToInt32(gift["days"]);
+		int days = Convert.ToInt32(data["days"]);
 
 		for(int i=1;i<=days;i++){
 
 			DayInfo day = NGUITools.AddChild(Table.gameObject,DayPrefab).GetComponent<DayInfo>();
 			day.name = "day"+i;
 
-			bool isChecked = i<=curDay;
-			day.SetDay(isChecked,this);
+			day.SetDay(i<=curDay,this);
 
 		}				
 

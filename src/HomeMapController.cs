@@ -53,9 +53,9 @@ using SA.Analytics.Google;
 		public void arrowTargetCampaign(){
 			 TweenPosition.Begin(arrow,1,new Vector3(-657,353,0));
 		}
-	    public void Show (bool p)
+	    public void Show (bool isShow)
 		{
-				gameObject.SetActive (p);
+				gameObject.SetActive (isShow);
 		}
 	    
 	    

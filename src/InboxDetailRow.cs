@@ -25,16 +25,16 @@ public class InboxDetailRow:MonoBehaviour {
 	/// Fills one mail row and keeps the body aside; the body is shown only when the row is clicked.
 	/// All read keys must be present.
 	/// </summary>
-	public void SetData(MailController mailController,System.Collections.IDictionary ev){
+	public void SetData(MailController mailController,System.Collections.IDictionary mail){
 
-		Id = ev["id"].ToString();
+		Id = mail["id"].ToString();
 
-		title.text = ev["title"].ToString();
+		title.text = mail["title"].ToString();
 		
-		sender.text = ev["send_name"].ToString();
+		sender.text = mail["send_name"].ToString();
 		
-		_content = ev["content"].ToString();
-		time.text = ev["created_date"].ToString();
+		_content = mail["content"].ToString();
+		time.text = mail["created_date"].ToString();
 		
 		_mailController = mailController;
 	}

@@ -131,9 +131,9 @@ public class MailController : MonoBehaviour
 		
 								System.Collections.IDictionary item = data [i] as System.Collections.IDictionary;
 
-								InboxDetailRow evRow = NGUITools.AddChild (grid.gameObject, rowPrefab).GetComponent<InboxDetailRow> ();
-								evRow.SetData (this, item);
-								_inboxs.Add (evRow);
+								InboxDetailRow row = NGUITools.AddChild (grid.gameObject, rowPrefab).GetComponent<InboxDetailRow> ();
+								row.SetData (this, item);
+								_inboxs.Add (row);
 						}				
 				}
 				grid.repositionNow = true;
@@ -155,15 +155,15 @@ public class MailController : MonoBehaviour
 		/// <summary>
 		/// Switches from the list to the detail view and remembers the id for ReceiveInbox.
 		/// </summary>
-		public void ViewDetail (string Id, string tl, string ct)
+		public void ViewDetail (string id, string mailTitle, string mailContent)
 		{
 
 				mailList.SetActive (false);
 				detail.SetActive (true);
 				
-				_curId = Id;
+				_curId = id;
 
-				title.text = tl;
-				content.text = ct;
+				title.text = mailTitle;
+				content.text = mailContent;
 		}
 }

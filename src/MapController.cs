@@ -99,10 +99,10 @@ public class MapController : MonoBehaviour
 						childTexture.name = "texture";
 						UITexture texture = childTexture.AddComponent<UITexture> ();
 						texture.depth = 2;
-						DownloadTexture d = childTexture.AddComponent<DownloadTexture> ();
-						d.url = GameConfig.api.mappoco + nodeId + ".png";
-						d.pixelPerfect = true;
-						d.Load ();
+						DownloadTexture picture = childTexture.AddComponent<DownloadTexture> ();
+						picture.url = GameConfig.api.mappoco + nodeId + ".png";
+						picture.pixelPerfect = true;
+						picture.Load ();
 						if (nodeId <= MyInfo.currentNode + 1)
 								texture.color = Color.white;
 						else

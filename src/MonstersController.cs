@@ -63,16 +63,16 @@ public class MonstersController : MonoBehaviour
     {
         for (int i = 0; i < grid.gameObject.transform.childCount; i++)
         {
-            MonsterIcon m = grid.gameObject.transform.GetChild(i).GetComponent<MonsterIcon>();
-            if (m != null)
+            MonsterIcon icon = grid.gameObject.transform.GetChild(i).GetComponent<MonsterIcon>();
+            if (icon != null)
             {
-                if (m.id.Equals(id))
+                if (icon.id.Equals(id))
                 {
-                    m.ActiveMonster(true);
+                    icon.ActiveMonster(true);
                 }
                 else
                 {
-                    m.ActiveMonster(false);
+                    icon.ActiveMonster(false);
                 }
             }
         }

@@ -166,25 +166,25 @@ public class PlayerInfoController : MonoBehaviour
 	/// </summary>
 	public void UpdatePhysicShield (float value)
 	{
-		float smt = physicShield;
+		float oldValue = physicShield;
 		physicShield += value;
 		if (physicShield < 0) {
 			physicShield = 0;	
 		}
 		
-		if (!smt.Equals (physicShield)) {
+		if (!oldValue.Equals (physicShield)) {
 			AutoNumberData.AddAutoNumber (physicShieldValue.gameObject, physicShield, physicShieldValue, -1);
 		}
 	}
 	
 	public void UpdateMagicShield (float value)
 	{
-		float smt = magicShield;
+		float oldValue = magicShield;
 		magicShield += value;
 		if (magicShield < 0) {
 			magicShield = 0;	
 		}
-		if (!smt.Equals (magicShield)) {
+		if (!oldValue.Equals (magicShield)) {
 			AutoNumberData.AddAutoNumber (magicShieldValue.gameObject, magicShield, magicShieldValue, -1);
 		}
 	}
@@ -210,8 +210,8 @@ public class PlayerInfoController : MonoBehaviour
 
 	}
 
-	IEnumerator DelayHideAmorEffect(GameObject effect,float p){
-		yield return new WaitForSeconds(p);
+	IEnumerator DelayHideAmorEffect(GameObject effect,float delay){
+		yield return new WaitForSeconds(delay);
 		effect.gameObject.SetActive(false);
 	}
 

@@ -221,9 +221,9 @@ public class UpgradeController : MonoBehaviour {
 		if (MonstersController.chooseMonster != null) {
 			// Removed first so repeated opens do not stack handlers and fire OnClickMonster more
 			// than once.
-			MonstersController.chooseMonster -= new MonstersController.handleChooseMonster (OnClickMonster);
+			MonstersController.chooseMonster -= OnClickMonster;
 		}
-		MonstersController.chooseMonster += new MonstersController.handleChooseMonster (OnClickMonster);
+		MonstersController.chooseMonster += OnClickMonster;
 		MonstersController monsters = NGUITools.AddChild(GameController.api.container, monsterPrefab).GetComponent<MonstersController> ();
 		monsters.Setdata (null);
 		monsters.ActiveMonster (_monsterId);
@@ -286,8 +286,8 @@ public class UpgradeController : MonoBehaviour {
 		this.bloodBar.fillAmount = currentBloodPointWithBonus / GameConfig.api.maxBloodPoint;
 		this.physicBar.fillAmount = (float)currentPhysicPointWithBonus / GameConfig.api.maxPhysicPoint;
 		this.magicBar.fillAmount = (float)currentMagicPointWithBonus / GameConfig.api.maxMagicPoint;
-		this.physicAmorBar.fillAmount = (float)currentPhysicAmorPointWithBonus / GameConfig.api.maxPhysicAmorPoint;
-		this.magicAmorBar.fillAmount = (float)currentMagicAmorPointWithBonus / GameConfig.api.maxMagicAmorPoint;
+		this.physicAmorBar.fillAmount = currentPhysicAmorPointWithBonus / GameConfig.api.maxPhysicAmorPoint;
+		this.magicAmorBar.fillAmount = currentMagicAmorPointWithBonus / GameConfig.api.maxMagicAmorPoint;
 
 		this.bloodValue.text = currentBloodPointWithBonus.ToString();
 		this.physicValue.text = currentPhysicPointWithBonus.ToString();

@@ -37,9 +37,9 @@ public class WaitingGame : MonoBehaviour {
 	private void Start ()
 	{
 		System.Type thisType = this.GetType();
-		MethodInfo[] t = thisType.GetMethods();
+		MethodInfo[] methods = thisType.GetMethods();
 		
-		foreach (MethodInfo minfo in t)
+		foreach (MethodInfo minfo in methods)
 		{
 			ParameterInfo[] pinfo = minfo.GetParameters();
 			
@@ -55,16 +55,16 @@ public class WaitingGame : MonoBehaviour {
 		monsterId = MyInfo.GetBossMonster ();
 		UpdateMonster ();
 		bossId = node.bossId;
-		Monster o = Monster.GetMonsterInfo (bossId);
-		bossBranch.spriteName = o.branch.ToString ();
-		bossName.text = o.name;
+		Monster bossMonster = Monster.GetMonsterInfo (bossId);
+		bossBranch.spriteName = bossMonster.branch.ToString ();
+		bossName.text = bossMonster.name;
 		StartCoroutine (ShowMonster (MyInfo.GetBossMonster(), bossId));
 	}
 	
 	void UpdateMonster() {
-		Monster m = Monster.GetMonsterInfo (monsterId);
-		monsterName.text = m.name;
-		monsterBranch.spriteName = m.branch.ToString ();
+		Monster monster = Monster.GetMonsterInfo (monsterId);
+		monsterName.text = monster.name;
+		monsterBranch.spriteName = monster.branch.ToString ();
 	}
 	
 	/// <summary>
@@ -119,13 +119,13 @@ public class WaitingGame : MonoBehaviour {
 	public void ResCreatePlayboard(GamePackage gp) {
 		
 		MyInfo.conquerId = gp.getParam().GetInt("cid");		
-		string dlString = gp.getParam().GetUtfString("dm");		
+		string diamonds = gp.getParam().GetUtfString("dm");		
 		MyInfo.privateKey = GameUtililies.ProcessSecretKey (gp.getParam().GetUtfString("sk"));
 		gp = new GamePackage();
 		gp.setCommand ("CB");
 		gp.addParam ("nid", node.id);
 		gp.addParam ("pid", monsterId);
-		gp.addParam ("dm", dlString);
+		gp.addParam ("dm", diamonds);
 		OfflineServer.api.HandleRequest (gp);
 		Destroy (gameObject);
 		if (monsterList != null) {

@@ -132,11 +132,7 @@ public class WorldmapController : MonoBehaviour {
 	IEnumerator LoadMap(string mapId) {
 		MapInfo mapInfo = GameConfig.api.mapConfig [Convert.ToUInt32 (mapId)] as MapInfo;
 		if (mapInfo != null) {
-			bool isValid = false;
-			if(MyInfo.currentNode + 1 >= mapInfo.startNode){
-				isValid = true;
-			}
-			if(isValid) {
+			if(MyInfo.currentNode + 1 >= mapInfo.startNode) {
 				GameController.api.ShowLoading (true);
 				// A one second wait lets the loading overlay show before the synchronous
 				// Resources.Load.
@@ -162,10 +158,10 @@ public class WorldmapController : MonoBehaviour {
 		GameController.api.homemap.Show (true);
 	}
 	
-	public void Show(bool p) {
+	public void Show(bool isShow) {
 		SA.Analytics.Google.Manager.Client.SendScreenHit (MyInfo.userName + " in worldmap");
-		gameObject.SetActive (p);
-		if(p && currentMap != null){
+		gameObject.SetActive (isShow);
+		if(isShow && currentMap != null){
 			currentMap.Reload();
 		}
 		GameController.api.ShowLoading (false);
